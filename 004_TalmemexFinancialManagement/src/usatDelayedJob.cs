@@ -1,0 +1,73 @@
+using System;
+using System.Media;
+using System.Xml.Serialization;
+using System.Security.Cryptography.X509Certificates;
+using Talmemex.FinancialManagement;
+using VEDataTypes;
+namespace Talmemex.FinancialManagement
+{
+    /// <summary>
+    /// Wraps one remote call and its result check so a scheduler can retry it until the handler
+    /// reports success.
+    /// </summary>
+    class usatDelayedJob<Req, Res> : iDelayedExecution
+    {
+        private Req Request;
+        public Res Response { get; private set; }
+        public int Interval { get; set; }
+
+        private Func<Req, Res> remoteMethod;
+        private Func<Res, bool> resultHandler;
+
+        public usatDelayedJob()
+        {
+        }
+        // properties
+        private bool Persist { get; set; }  // retry once a day instead of every Interval seconds
+        public usatDelayedJob(Req req, Res res,
+                Func<Req, Res> func,
+                Func<Res, bool> handler,
+                int interval, bool persist, int maxRetry)
+        {
+            Request = req;
+            Response = res;
+            remoteMethod = func;
+            resultHandler = handler;
+            Interval = interval;
+            Persist = persist;
+
+            // First attempt waits: persistent jobs start at next midnight, others after Interval
+            // seconds, e.g. 30 gives now plus 30s.
+            AllowNextTry = persist ? DateTime.Now.Date.AddDays(1) : DateTime.Now.AddSeconds(Interval);
+        }
+
+        #region iDelayedExecution Members
+
+        public DateTime AllowNextTry { get; private set; }
+
+        public bool JobFinished { get; protected set; }
+
+
+        public void DoTask()
+        {
+            try
+            {
+                // Any exception from the call or handler is swallowed and treated as a failed
+                // attempt.
+                Response = remoteMethod(Request);
+                JobFinished = resultHandler(Response);
+                if (JobFinished)
+                    return;
+            }
+            catch (Exception )
+            {
+            }
+
+            JobFinished = false;
+            // Reschedules after failure; persistent jobs always move to the next midnight
+            // regardless of Interval.
+            AllowNextTry = Persist ? DateTime.Now.Date.AddDays(1) : DateTime.Now.AddSeconds(Interval);
+        }
+        #endregion
+    }
+}
