@@ -1989,6 +1989,29 @@ namespace DBDataLayerV2
         }
 
         /// <summary>
+        /// Returns the hardware information stored for a hardware type, or null when none is stored.
+        /// </summary>
+        public HardwareInfo GetHardwareInfo(string hardwareType)
+        {
+            try
+            {
+                using (EvtaVanDBContextV2 db = new EvtaVanDBContextV2())
+                {
+                    var rec = db.tblHardwareInfo.Where(x => x.Hardware.HardwareType == hardwareType).FirstOrDefault();
+                    if (rec != null)
+                    {
+                        return GetHardwareInfo(rec.RecordID);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                eh.HandleError(ex);
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Each hardware row is projected with its three lookups. A row whose manufacturer,
         /// connection or hardware type is missing throws when it is mapped. The exception goes to
         /// the handler, and only the rows read before it are returned.
@@ -3381,9 +3404,19 @@ namespace DBDataLayerV2
         public enum ESalesType : int
         {
             INVALID = 0,
-            Cashless = 1,
-            Cash = 2,
-            Total = 3,
+            eCashless = 1,
+            eCash = 2,
+            eTotal = 3,
+        }
+
+        /// <summary>
+        /// Option IDs of the kiosk settings kept in tblOptions.
+        /// </summary>
+        public enum ESetupOptions : int
+        {
+            eDeviceID = 100,
+            eTempOffset = 103,
+            eLastRemoteDexDate = 105,
         }
     }
 

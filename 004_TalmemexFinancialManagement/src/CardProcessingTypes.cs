@@ -1,5 +1,5 @@
 using System;
-using Talmemex.Devices.Readers;
+using MagStripeReader = Talmemex.Devices.Readers.MagStripeReader;
 
 namespace Talmemex.FinancialManagement
 {
@@ -45,22 +45,22 @@ namespace Talmemex.FinancialManagement
             ConsumerID = consumerid;
             Email = email;
             // Comparison is exact and case-sensitive, so any other spelling falls through to
-            // CardTypeDefault.
+            // CREDIT_DEBIT.
             if (type == "MORE Prepaid")
             {
-                Type = MagStripeReader.CardType.CardTypeMore;
+                Type = MagStripeReader.CardType.MORE;
             }
             else if (type == "Unknown")
             {
-                Type = MagStripeReader.CardType.Unknown;
+                Type = MagStripeReader.CardType.UNKNOWN;
             }
             else if(type == "")
             {
-                Type = MagStripeReader.CardType.NotAvailable;
+                Type = MagStripeReader.CardType.NA;
             }
             else
             {
-                Type = MagStripeReader.CardType.CardTypeDefault;
+                Type = MagStripeReader.CardType.CREDIT_DEBIT;
             }
             CardID = cardid;
         }

@@ -204,7 +204,7 @@ namespace Talmemex.FinancialManagement
         if (e.Amount == 50)
           evt = "DEX_BILL_ADDED_50";
 
-        accessLayer.AddDEXEvent(evt,string.Empty,DateTime.Now);
+        accessLayer.AddDEXEvent(evt,string.Empty,DateTime.Now,0);
     }
     
     /// <summary>
@@ -303,7 +303,7 @@ namespace Talmemex.FinancialManagement
       {
         // A loyalty card only fills the MoreCard slot, and only the first one counts. Any other
         // card type fills CachedCard1 as the paying card.
-        if (args.Type == CardType.Loyal)
+        if (args.Type == CardType.MORE)
         {
 
           if (MoreCard == null)
@@ -365,10 +365,10 @@ namespace Talmemex.FinancialManagement
 
       // A loyalty card whose known balance cannot cover the amount is refused locally, so no
       // network request is made.
-      if (card.Type == CardType.Loyal && card.Balance < amount)
+      if (card.Type == CardType.MORE && card.Balance < amount)
       {
           accessLayer.Log.Log(LoggingLevel.INFORMATION, LoggingType.CREDITCARD, EventLevel.MESSAGE, "Rejecting loyalty card due to insufficient funds, not contacting usat", string.Format("Balance: {0} Amount: {1}", card.Balance, amount), this);
-          onCardAuthorizationCompleteCompleted(new FinancialTransactionEventArgs(swipeTransactionID, amount, FinancialResult.RES_SKIPPED_INSUFFICIENT_FUNDS, null, TransactionType.Cash, CardType.Loyal));
+          onCardAuthorizationCompleteCompleted(new FinancialTransactionEventArgs(swipeTransactionID, amount, FinancialResult.RES_SKIPPED_INSUFFICIENT_FUNDS, null, TransactionType.Cash, CardType.MORE));
         return false;
       }
       //Perform Auth Request
@@ -416,9 +416,9 @@ namespace Talmemex.FinancialManagement
       transactionResolved = !done; // resolved is opposite done
       CardType type;
       if (response.@return.cardType == "MORE Prepaid")
-          type = CardType.Loyal;
+          type = CardType.MORE;
       else
-          type = CardType.NonLoyal;
+          type = CardType.CREDIT_DEBIT;
 
       onCardAuthorizationCompleteCompleted(new FinancialTransactionEventArgs(swipeTransactionID, amount, (FinancialResult)response.@return.returnCode, null, TransactionType.Credit,type));
       return done;
@@ -562,7 +562,7 @@ namespace Talmemex.FinancialManagement
             if (returnCode == (int)FinancialResult.RES_SUCCESS || returnCode == 1)
             {
                 transactionResolved = true;
-                onSaleCompleted(new FinancialTransactionEventArgs(list.TransactionID, amount, (FinancialResult)returnCode, list, TransactionType.Credit,CardType.Invalid));
+                onSaleCompleted(new FinancialTransactionEventArgs(list.TransactionID, amount, (FinancialResult)returnCode, list, TransactionType.Credit,CardType.INVALID));
                 return;
             }
             else if (response.@return.returnMessage.Contains(" than the previous one ") && firstTry)
@@ -697,7 +697,7 @@ namespace Talmemex.FinancialManagement
          }
 
 
-        onRefillCompleted(new FinancialTransactionEventArgs(swipeTransactionID, Amount, (FinancialResult)repleninishResponse.@return.returnCode, null, TransactionType.Credit,CardType.Invalid));
+        onRefillCompleted(new FinancialTransactionEventArgs(swipeTransactionID, Amount, (FinancialResult)repleninishResponse.@return.returnCode, null, TransactionType.Credit,CardType.INVALID));
       }
       catch (Exception e)
       {
@@ -729,7 +729,7 @@ namespace Talmemex.FinancialManagement
             return AddCreditCash(cash, items, false);
          }
          items.SaleTime = DateTime.Now;
-         onRefillCompleted(new FinancialTransactionEventArgs(request.tranId, (int)request.amount, (FinancialResult)response.@return.returnCode, items, TransactionType.Cash,CardType.Invalid));
+         onRefillCompleted(new FinancialTransactionEventArgs(request.tranId, (int)request.amount, (FinancialResult)response.@return.returnCode, items, TransactionType.Cash,CardType.INVALID));
          accessLayer.Log.Log(LoggingLevel.VERBOSE, LoggingType.CREDITCARD, EventLevel.MESSAGE, "Finishing call to add credit cash", string.Format("Result: {0}",response.@return.returnCode), this);
          return (FinancialResult)response.@return.returnCode;
        }

@@ -1,8 +1,6 @@
 using System;
-using Talmemex.Devices.DevicesManagement;
-using Talmemex.Reader;
 using VEDataTypes;
-using Talmemex.Devices.Readers;
+using MagStripeReader = Talmemex.Devices.Readers.MagStripeReader;
 using Talmemex.Devices;
 
 namespace Talmemex.FinancialManagement
@@ -44,7 +42,12 @@ namespace Talmemex.FinancialManagement
         /// Jumps to 56 and 99; do not assume results fall in a dense range.
         /// </summary>
         RES_SKIPPED_INSUFFICIENT_FUNDS = 56,
-        RES_INVALID_CARD = 99
+        RES_INVALID_CARD = 99,
+        /// <summary>
+        /// The codes a successful call answers with, and a failure of the terminal itself.
+        /// </summary>
+        RES_SUCCESS = RES_APPROVED,
+        RES_TERMINAL_ERROR = 12
     }
 
     public enum ReplenishType

@@ -27,7 +27,7 @@ namespace Talmemex.FinancialManagement
         public usatDelayedJob(Req req, Res res,
                 Func<Req, Res> func,
                 Func<Res, bool> handler,
-                int interval, bool persist, int maxRetry)
+                int interval, bool persist, int maxRetry = 0)
         {
             Request = req;
             Response = res;

@@ -365,15 +365,15 @@ namespace KioskConfigurationUtility
                 // back to the MAC address.
                 if (chkOverrideID.IsChecked == true)
                 {
-                    Access.AddOptionData(key: "DeviceID", value: txtKioskID.Text, optionid: 100);
+                    Access.AddOptionData(option: "DeviceID", value: txtKioskID.Text, optionID: 100);
                 }
                 else
                 {
                     Access.RemoveOption(100);
                 }
 
-                Access.AddOptionData(key: "CloseOnHome", value: "False", optionid: 102);
-                Access.AddOptionData(key: "TempSensorOffset1", value: "100", optionid: 103);
+                Access.AddOptionData(option: "CloseOnHome", value: "False", optionID: 102);
+                Access.AddOptionData(option: "TempSensorOffset1", value: "100", optionID: 103);
                 bool allowed;
                 // Option 104 is TRUE when either sales or DEX sending is enabled.
                 if (cmboRemoteDEX.SelectedIndex == 0 || cmboRemoteAcc.SelectedIndex == 0)
@@ -384,9 +384,9 @@ namespace KioskConfigurationUtility
                 {
                     allowed = false;
                 }
-                Access.AddOptionData(key: "RemoteDEXAllowed", value: allowed ? "TRUE" : "FALSE", optionid: 104);
-                Access.AddOptionData(key: "SendDEXData", value: cmboRemoteDEX.SelectedIndex == 0 ? "TRUE" : "FALSE", optionid: 106);
-                Access.AddOptionData(key: "SendSalesData", value:  cmboRemoteAcc.SelectedIndex == 0 ? "TRUE" : "FALSE", optionid: 107);
+                Access.AddOptionData(option: "RemoteDEXAllowed", value: allowed ? "TRUE" : "FALSE", optionID: 104);
+                Access.AddOptionData(option: "SendDEXData", value: cmboRemoteDEX.SelectedIndex == 0 ? "TRUE" : "FALSE", optionID: 106);
+                Access.AddOptionData(option: "SendSalesData", value:  cmboRemoteAcc.SelectedIndex == 0 ? "TRUE" : "FALSE", optionID: 107);
                 btnSave.Content = "Save and Exit";
                 btnSave.IsEnabled = true;
             }
