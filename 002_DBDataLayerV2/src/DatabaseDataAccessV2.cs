@@ -373,9 +373,10 @@ namespace DBDataLayerV2
             {
                 using (var db = new EvtaVanDBContextV2())
                 {
-                    // The whole tree of machines, temperature, products, barcodes and categories
-                    // is built as a single query and then streamed in the foreach below.
-                    var all = from vm in db.tblVirtualMachines
+                    // The machines are read first; each machine's temperature row, and its
+                    // products with their barcodes and categories, are then read by a query each,
+                    // since SQLite cannot join the whole tree in one (it has no APPLY join).
+                    var all = from vm in db.tblVirtualMachines.ToList()
                               select new
                               {
                                   vm,
@@ -2023,7 +2024,9 @@ namespace DBDataLayerV2
             {
                 using (EvtaVanDBContextV2 db = new EvtaVanDBContextV2())
                 {
-                    var newInfo = from hwi in db.tblHardwareInfo
+                    // The rows are read first and their lookups by a query each, since SQLite
+                    // cannot join them in one (it has no APPLY join).
+                    var newInfo = from hwi in db.tblHardwareInfo.ToList()
                                   select new
                                   {
                                       hwi,

@@ -153,7 +153,7 @@ namespace DBDataLayerV2
             mb.Entity<tblProduct_Product>()
                 .HasMany(x => x.Categories)
                 .WithOptional(x => x.Product)
-                .HasForeignKey(x => x.CategoryID)
+                .HasForeignKey(x => x.ProductID)
                 .WillCascadeOnDelete(true);
 
             #endregion

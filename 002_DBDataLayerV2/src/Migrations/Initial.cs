@@ -7,8 +7,9 @@ namespace DBDataLayerV2.Migrations
     {
         /// <summary>
         /// Creates the whole schema. Cascading deletes chain from tblVirtualMachines to tblProducts
-        /// and tblTemperatura, and from tblProducts on to tblProductBarcodes. Deleting one machine
-        /// therefore removes its products, their barcodes and its temperature row.
+        /// and tblTemperatura, and from tblProducts on to tblProductBarcodes and tblProductCategories.
+        /// Deleting one machine therefore removes its products, their barcodes and category links
+        /// and its temperature row.
         /// </summary>
         public override void Up()
         {
@@ -26,7 +27,7 @@ namespace DBDataLayerV2.Migrations
                 c => new
                     {
                         ConnectionID = c.Int(nullable: false, identity: true),
-                        Description = c.String(nullable: false, maxLength: 100),
+                        ConnectionType = c.String(nullable: false, maxLength: 100),
                     })
                 .PrimaryKey(t => t.ConnectionID);
             
@@ -37,10 +38,10 @@ namespace DBDataLayerV2.Migrations
                 c => new
                     {
                         DexEventID = c.Int(nullable: false, identity: true),
-                        Description = c.String(nullable: false, maxLength: 100),
-                        Method = c.String(nullable: false, maxLength: 50),
+                        TelemeterID = c.String(nullable: false, maxLength: 100),
+                        EventType = c.String(nullable: false, maxLength: 50),
                         TimeStamp = c.DateTime(nullable: false),
-                        WsResults = c.String(maxLength: 250),
+                        Message = c.String(maxLength: 250),
                     })
                 .PrimaryKey(t => t.DexEventID);
             
@@ -54,9 +55,9 @@ namespace DBDataLayerV2.Migrations
                         MFGID = c.Int(nullable: false),
                         ConnectionID = c.Int(nullable: false),
                         HardwareID = c.Int(nullable: false),
-                        DexMin = c.String(maxLength: 250),
-                        DexTim = c.String(maxLength: 250),
-                        WsURI = c.String(nullable: false, maxLength: 250),
+                        Model = c.String(maxLength: 250),
+                        SerialNumber = c.String(maxLength: 250),
+                        DeviceSearchString = c.String(nullable: false, maxLength: 250),
                     })
                 .PrimaryKey(t => t.RecordID)
                 .ForeignKey("dbo.tblConnectionTypes", t => t.ConnectionID, cascadeDelete: true)
@@ -71,7 +72,7 @@ namespace DBDataLayerV2.Migrations
                 c => new
                     {
                         HardwareID = c.Int(nullable: false, identity: true),
-                        Name = c.String(nullable: false, maxLength: 100),
+                        HardwareType = c.String(nullable: false, maxLength: 100),
                     })
                 .PrimaryKey(t => t.HardwareID);
             
@@ -85,20 +86,20 @@ namespace DBDataLayerV2.Migrations
                 .PrimaryKey(t => t.MFGID);
             
             // The Guid key has no database default, so the caller must supply RecordID on every
-            // insert. Message and Detail are required and have no length limit.
+            // insert. Message and Note are required and have no length limit.
             CreateTable(
                 "dbo.tblLogs",
                 c => new
                     {
                         RecordID = c.Guid(nullable: false),
-                        SeverityLevel = c.String(nullable: false, maxLength: 50),
-                        Product = c.String(nullable: false, maxLength: 50),
-                        Release = c.String(nullable: false, maxLength: 50),
-                        TimeStamp = c.DateTime(nullable: false),
+                        LogLevel = c.String(nullable: false, maxLength: 50),
+                        LogType = c.String(nullable: false, maxLength: 50),
+                        EventLevel = c.String(nullable: false, maxLength: 50),
+                        Timestamp = c.DateTime(nullable: false),
                         Message = c.String(nullable: false),
-                        Detail = c.String(nullable: false),
-                        ExtendedInfo = c.String(),
-                        Source = c.String(),
+                        Note = c.String(nullable: false),
+                        Metadata = c.String(),
+                        ExceptionData = c.String(),
                     })
                 .PrimaryKey(t => t.RecordID);
             
@@ -109,12 +110,12 @@ namespace DBDataLayerV2.Migrations
                 c => new
                     {
                         OptionID = c.Int(nullable: false),
-                        OptionValue = c.String(nullable: false, maxLength: 250),
-                        OptionDescription = c.String(nullable: false, maxLength: 100),
+                        OptionName = c.String(nullable: false, maxLength: 250),
+                        OptionValue = c.String(nullable: false, maxLength: 100),
                     })
                 .PrimaryKey(t => t.OptionID);
             
-            // ProductID is nullable, so a barcode can exist without a product. Code has no
+            // ProductID is nullable, so a barcode can exist without a product. Barcode has no
             // maxLength and becomes nvarchar(max).
             CreateTable(
                 "dbo.tblProductBarcodes",
@@ -122,7 +123,7 @@ namespace DBDataLayerV2.Migrations
                     {
                         RecordID = c.Int(nullable: false, identity: true),
                         ProductID = c.Int(),
-                        Code = c.String(nullable: false),
+                        Barcode = c.String(nullable: false),
                     })
                 .PrimaryKey(t => t.RecordID)
                 .ForeignKey("dbo.tblProducts", t => t.ProductID, cascadeDelete: true)
@@ -137,11 +138,11 @@ namespace DBDataLayerV2.Migrations
                     {
                         ProductID = c.Int(nullable: false),
                         VirtualMachineID = c.Int(),
-                        Description = c.String(nullable: false, maxLength: 250),
-                        UnitType = c.String(nullable: false, maxLength: 50),
-                        Price1 = c.Double(nullable: false),
-                        Price2 = c.Double(nullable: false),
-                        Price3 = c.Double(nullable: false),
+                        Name = c.String(nullable: false, maxLength: 250),
+                        Selection = c.String(nullable: false, maxLength: 50),
+                        Price = c.Double(nullable: false),
+                        Tax = c.Double(nullable: false),
+                        PriceWithTax = c.Double(nullable: false),
                     })
                 .PrimaryKey(t => t.ProductID)
                 .ForeignKey("dbo.tblVirtualMachines", t => t.VirtualMachineID, cascadeDelete: true)
@@ -154,12 +155,13 @@ namespace DBDataLayerV2.Migrations
                 c => new
                     {
                         RecordID = c.Int(nullable: false, identity: true),
-                        CategoryID = c.Int(),
                         ProductID = c.Int(),
+                        CategoryID = c.Int(),
                     })
                 .PrimaryKey(t => t.RecordID)
                 .ForeignKey("dbo.tblCategories", t => t.CategoryID)
-                .ForeignKey("dbo.tblProducts", t => t.CategoryID, cascadeDelete: true)
+                .ForeignKey("dbo.tblProducts", t => t.ProductID, cascadeDelete: true)
+                .Index(t => t.ProductID)
                 .Index(t => t.CategoryID);
             
             // tblProducts and tblTemperatura depend on the key of this table.
@@ -169,9 +171,9 @@ namespace DBDataLayerV2.Migrations
                     {
                         VirtualMachineID = c.Int(nullable: false, identity: true),
                         Name = c.String(nullable: false, maxLength: 250),
-                        OwnerName = c.String(nullable: false, maxLength: 100),
-                        OperatorName = c.String(nullable: false, maxLength: 100),
-                        LastSync = c.DateTime(nullable: false),
+                        TelemeterID = c.String(nullable: false, maxLength: 100),
+                        AssetID = c.String(nullable: false, maxLength: 100),
+                        LastDEX = c.DateTime(nullable: false),
                     })
                 .PrimaryKey(t => t.VirtualMachineID);
             
@@ -182,12 +184,12 @@ namespace DBDataLayerV2.Migrations
                 c => new
                     {
                         VirtualMachineID = c.Int(nullable: false),
-                        Value1 = c.Int(),
-                        Value2 = c.Int(),
-                        Value3 = c.Int(),
-                        Value4 = c.Boolean(),
-                        Value5 = c.Boolean(),
-                        Value6 = c.Int(),
+                        WarningDuration = c.Int(),
+                        MaxTempWarning = c.Int(),
+                        MaxTempShutdown = c.Int(),
+                        MachineShutdown = c.Boolean(),
+                        TemperatureControlEnabled = c.Boolean(),
+                        TempSensorID = c.Int(),
                     })
                 .PrimaryKey(t => t.VirtualMachineID)
                 .ForeignKey("dbo.tblVirtualMachines", t => t.VirtualMachineID, cascadeDelete: true)
@@ -200,18 +202,18 @@ namespace DBDataLayerV2.Migrations
                 c => new
                     {
                         RecordID = c.Int(nullable: false, identity: true),
-                        ProductId = c.String(nullable: false),
-                        UnitType = c.String(nullable: false),
-                        Description = c.String(nullable: false, maxLength: 50),
-                        Total = c.Int(nullable: false),
-                        Qty = c.Int(nullable: false),
-                        TimeStamp = c.DateTime(nullable: false),
-                        InvoiceID = c.Int(nullable: false),
-                        AmtCash = c.Long(nullable: false),
+                        ProductID = c.String(nullable: false),
+                        VirtualMachineID = c.String(nullable: false),
+                        Selection = c.String(nullable: false, maxLength: 50),
+                        AmountPaid = c.Int(nullable: false),
+                        TaxApplied = c.Int(nullable: false),
+                        TimeOfSale = c.DateTime(nullable: false),
+                        SaleTypeID = c.Int(nullable: false),
+                        TransactionID = c.Long(nullable: false),
                     })
                 .PrimaryKey(t => t.RecordID);
             
-            // Deleting a service name removes all of its credential rows. ClientSecret has no
+            // Deleting a service name removes all of its credential rows. CertificateString has no
             // length limit, unlike the other text columns.
             CreateTable(
                 "dbo.tblServiceCredentials",
@@ -221,9 +223,9 @@ namespace DBDataLayerV2.Migrations
                         ServiceNameID = c.Int(nullable: false),
                         Username = c.String(nullable: false, maxLength: 250),
                         Password = c.String(nullable: false, maxLength: 250),
-                        ClientKey = c.String(maxLength: 250),
-                        ClientSecret = c.String(),
-                        IsRegNeeded = c.Boolean(nullable: false),
+                        EndpointURL = c.String(maxLength: 250),
+                        CertificateString = c.String(),
+                        IsTestServer = c.Boolean(nullable: false),
                     })
                 .PrimaryKey(t => t.ServiceCredentialID)
                 .ForeignKey("dbo.tblServiceNames", t => t.ServiceNameID, cascadeDelete: true)
@@ -250,10 +252,9 @@ namespace DBDataLayerV2.Migrations
             DropForeignKey("dbo.tblServiceCredentials", "ServiceNameID", "dbo.tblServiceNames");
             DropForeignKey("dbo.tblTemperatura", "VirtualMachineID", "dbo.tblVirtualMachines");
             DropForeignKey("dbo.tblProducts", "VirtualMachineID", "dbo.tblVirtualMachines");
-            // tblProductCategories has two foreign keys on CategoryID. Each drop is identified by
-            // its principal table, so this one and the next must both stay for the column to be
-            // free.
-            DropForeignKey("dbo.tblProductCategories", "CategoryID", "dbo.tblProducts");
+            // tblProductCategories has two foreign keys, ProductID to tblProducts and CategoryID to
+            // tblCategories. Both must be dropped before the table.
+            DropForeignKey("dbo.tblProductCategories", "ProductID", "dbo.tblProducts");
             DropForeignKey("dbo.tblProductCategories", "CategoryID", "dbo.tblCategories");
             DropForeignKey("dbo.tblProductBarcodes", "ProductID", "dbo.tblProducts");
             DropForeignKey("dbo.tblHardwareInfo", "MFGID", "dbo.tblManufactures");
@@ -264,6 +265,7 @@ namespace DBDataLayerV2.Migrations
             DropIndex("dbo.tblServiceCredentials", new[] { "ServiceNameID" });
             DropIndex("dbo.tblTemperatura", new[] { "VirtualMachineID" });
             DropIndex("dbo.tblProductCategories", new[] { "CategoryID" });
+            DropIndex("dbo.tblProductCategories", new[] { "ProductID" });
             DropIndex("dbo.tblProducts", new[] { "VirtualMachineID" });
             DropIndex("dbo.tblProductBarcodes", new[] { "ProductID" });
             DropIndex("dbo.tblHardwareInfo", new[] { "HardwareID" });
