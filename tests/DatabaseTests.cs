@@ -8,7 +8,6 @@ using Xunit;
 
 namespace Tests
 {
-    [Collection("Database")]
     public class DatabaseTests
     {
         readonly DatabaseDataAccessV2 db = new DatabaseDataAccessV2();
@@ -61,7 +60,7 @@ namespace Tests
 
             db.DeleteVirtualMachine(vm.VirtualMachineID);
             Assert.Equal(0, db.GetVirtualMachine(vm.VirtualMachineID).VirtualMachineID);
-            Assert.Empty(db.GetAllProducts().Where(x => x.ProductID == 11 || x.ProductID == 12));
+            Assert.DoesNotContain(db.GetAllProducts(), x => x.ProductID == 11 || x.ProductID == 12);
             Assert.Empty(db.GetAllProductBarcodes(11));
             Assert.DoesNotContain(db.GetAllTemperatures(), t => t.VirtualMachineID == vm.VirtualMachineID);
             Assert.Single(db.GetAllCategories());

@@ -12,7 +12,6 @@ using Xunit;
 
 namespace Tests
 {
-    [Collection("Database")]
     public class KioskDataTests
     {
         readonly DatabaseDataAccessV2 db = new DatabaseDataAccessV2();
