@@ -106,5 +106,13 @@ namespace Tests
                 throw new TimeoutException("nothing arrived within ten seconds");
             return item;
         }
+
+        /// <summary>Waits up to ten seconds for a condition that another thread makes true.</summary>
+        public static bool Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(100);
+            return condition();
+        }
     }
 }
