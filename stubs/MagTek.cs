@@ -1,7 +1,7 @@
 // Stand-in for MagTek's reader SDK (MTSCRANET and MTLIB), which no registry serves. The reader is
 // the file or FIFO that the appSettings key "MagTekReader" names: each line written there is one
 // swipe, "track 2|KSN|masked track 2". The reader's serial is that file's name without extension.
-// With no reader configured there are no swipes and the serial is empty.
+// With no reader configured, or no such file, there are no swipes and the serial is empty.
 using System;
 using System.Configuration;
 using System.IO;
@@ -29,7 +29,14 @@ namespace MTSCRANET
         public event DataReceivedHandler OnDataReceived;
 
         private MTConnectionType connectionType;
-        private static string Device { get { return ConfigurationManager.AppSettings["MagTekReader"]; } }
+        private static string Device
+        {
+            get
+            {
+                string device = ConfigurationManager.AppSettings["MagTekReader"];
+                return string.IsNullOrEmpty(device) || !File.Exists(device) ? null : device;
+            }
+        }
 
         public void setConnectionType(MTConnectionType type)
         {
@@ -39,14 +46,14 @@ namespace MTSCRANET
         public void openDevice()
         {
             string device = Device;
-            if (string.IsNullOrEmpty(device))
+            if (device == null)
                 return;
             new Thread(() => readSwipes(device)) { IsBackground = true }.Start();
         }
 
         public string getDeviceSerial()
         {
-            return string.IsNullOrEmpty(Device) ? string.Empty : Path.GetFileNameWithoutExtension(Device);
+            return Device == null ? string.Empty : Path.GetFileNameWithoutExtension(Device);
         }
 
         // Follows the file like "tail -f": a line is a swipe once its newline has arrived.
