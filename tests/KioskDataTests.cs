@@ -3,11 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
+using System.Runtime.Serialization.Json;
 using DBDataLayerV2;
+using DBLayerV2Utilities.KioskMiddlewareService;
 using DBLayerV2Utilities.Utilities;
 using KioskUI.Types;
+using Stubs.Servers;
 using Talmemex.FinancialManagement;
 using VEDataTypes;
+using VEDEXEngine;
 using Xunit;
 
 namespace Tests
@@ -238,6 +242,34 @@ namespace Tests
             Assert.Equal("", access.getBillValidatorPort());
             access.UpdateOrAddHardwareInfo("BillValidator", "MEI", "USB", "", "AE2812U5M", "No such device");
             Assert.Equal("", access.getBillValidatorPort());
+        }
+
+        // J33: sales and DEX files reach the middleware through its client.
+        [Fact]
+        public void UploadsReachTheMiddlewareAsSent()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "middleware-" + Guid.NewGuid());
+            var sales = new List<SalesRecords> { new SalesRecords { KioskID = "KIOSK-T", TransactionID = 7, VMS_MachineID = "101", Amount = 378,
+                Sales = new List<ProductSale> { new ProductSale { productID = 11, quantity = 2, UnitPrice = 1.0, UnitTax = 0.08 } } } };
+            var dex = new vdiDEXCollection("DEV-1");
+            dex.DexFiles.Add("DXS*1\nDXE*1*1\n");
+            string salesReply, vdiReply;
+            using (Stubs.Servers.Program.StartMiddleware(18731, "unused.json", folder))
+            using (var client = new KioskServiceClient())
+            {
+                salesReply = client.UploadSalesData("T-7", sales, new List<vdiDEXCollection> { dex }, "KIOSK-T", "1.0");
+                vdiReply = client.UploadVDI("T-8", new List<vdiDEXCollection> { dex }, "KIOSK-T", "1.0");
+            }
+
+            Assert.Equal(File.ReadAllText(Path.Combine(folder, "sales-T-7.json")), salesReply);
+            Assert.Equal(File.ReadAllText(Path.Combine(folder, "vdi-T-8.json")), vdiReply);
+            Upload stored;
+            using (var file = File.OpenRead(Path.Combine(folder, "sales-T-7.json")))
+                stored = (Upload)new DataContractJsonSerializer(typeof(Upload)).ReadObject(file);
+            Assert.Equal(new object[] { "T-7", "KIOSK-T", "1.0", "KIOSK-T", 7, "101", 378, 11, 2, 1.0, 0.08, "DEV-1", dex.DexFiles[0] },
+                new object[] { stored.TransID, stored.KioskID, stored.Version, stored.Sales[0].KioskID, stored.Sales[0].TransactionID, stored.Sales[0].VMS_MachineID, stored.Sales[0].Amount,
+                    stored.Sales[0].Sales[0].productID, stored.Sales[0].Sales[0].quantity, stored.Sales[0].Sales[0].UnitPrice, stored.Sales[0].Sales[0].UnitTax, stored.Dex[0].DeviceID, stored.Dex[0].DexFiles.Single() });
+            Assert.Contains("\"Sales\":null", vdiReply);
         }
 
         // J17: the bill validator driver is chosen by the stored model.
