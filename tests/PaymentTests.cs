@@ -77,6 +77,16 @@ namespace Tests
             return Scans.Next() + ", " + Scans.Next();
         }
 
+        /// <summary>Swipes a card for an authorization of the amount; answers its transaction ID.</summary>
+        public long Authorize(string card, int amount)
+        {
+            Handler.Mode = OperationMode.AUTHORIZE;
+            Handler.AuthAmount = amount;
+            Swipe(card);
+            Assert.Equal("expected", Events.Next());
+            return long.Parse(Events.Next().Split(' ')[4]);
+        }
+
         public void Dispose()
         {
             if (host != null)
@@ -189,12 +199,7 @@ namespace Tests
         {
             using (var kiosk = new Kiosk())
             {
-                kiosk.Handler.Mode = OperationMode.AUTHORIZE;
-                kiosk.Handler.AuthAmount = 500;
-                kiosk.Swipe(Kiosk.Loyalty);
-                kiosk.Events.Next();
-                long tranID = long.Parse(kiosk.Events.Next().Split(' ')[4]);
-
+                long tranID = kiosk.Authorize(Kiosk.Loyalty, 500);
                 Assert.True(kiosk.Handler.creditFinalizePayment(Items(), 0.25));
                 Assert.Equal(string.Join(" ", "sold 2 403", tranID, tranID, 2), kiosk.Events.Next());
                 Assert.Equal(403, kiosk.Server.Holds[tranID].Settled);
@@ -208,12 +213,7 @@ namespace Tests
         {
             using (var kiosk = new Kiosk())
             {
-                kiosk.Handler.Mode = OperationMode.AUTHORIZE;
-                kiosk.Handler.AuthAmount = 500;
-                kiosk.Swipe(Kiosk.Credit);
-                kiosk.Events.Next();
-                long tranID = long.Parse(kiosk.Events.Next().Split(' ')[4]);
-
+                long tranID = kiosk.Authorize(Kiosk.Credit, 500);
                 kiosk.Stop();
                 var db = new DatabaseDataAccessV2();
                 db.DeleteLogsFromDate(DateTime.MaxValue);
@@ -235,17 +235,11 @@ namespace Tests
         {
             using (var kiosk = new Kiosk())
             {
-                kiosk.Handler.Mode = OperationMode.AUTHORIZE;
-                kiosk.Handler.AuthAmount = 100;
-                kiosk.Swipe(Kiosk.Credit);
-                kiosk.Events.Next();
-                long first = long.Parse(kiosk.Events.Next().Split(' ')[4]);
+                long first = kiosk.Authorize(Kiosk.Credit, 100);
                 kiosk.Handler.Mode = OperationMode.AUTHORIZE;
                 Assert.True(kiosk.Server.Holds[first].Cancelled);
 
-                kiosk.Swipe(Kiosk.Credit);
-                kiosk.Events.Next();
-                long second = long.Parse(kiosk.Events.Next().Split(' ')[4]);
+                long second = kiosk.Authorize(Kiosk.Credit, 100);
                 kiosk.Handler.CancelTransactionSetIDLE();
                 Assert.True(kiosk.Server.Holds[second].Cancelled);
                 Assert.Equal(OperationMode.IDLE, kiosk.Handler.Mode);
