@@ -260,12 +260,15 @@ namespace Tests
             poll();
             poll();
             Assert.Equal(new[] { "violation 1 M1", "warning 1 M1" }, new[] { events.Next(), events.Next() });
+            // The board asks again only once it has handled the reply before.
+            poll();
             poll();
             poll();
             Assert.Empty(events);
             Assert.Equal(100, board.Temperatures[0].Temperature);
 
             board.ResetTemperatureSensor(1);
+            poll();
             poll();
             poll();
             Assert.Equal(new[] { "violation 1 M1", "warning 1 M1" }, new[] { events.Next(), events.Next() });

@@ -116,9 +116,12 @@ namespace Tests
                 kiosk.Swipe(Kiosk.Credit);
                 Assert.Equal("unexpected", kiosk.Events.Next());
 
+                // The handler caches the card after raising the event; the next swipe is handled
+                // once that is done.
                 kiosk.Handler.Mode = OperationMode.INFO;
                 kiosk.Swipe(Kiosk.Credit);
-                Assert.Equal("expected", kiosk.Events.Next());
+                kiosk.Swipe(Kiosk.Loyalty);
+                Assert.Equal(new[] { "expected", "expected" }, new[] { kiosk.Events.Next(), kiosk.Events.Next() });
                 Assert.False(kiosk.Handler.setCachedData(new CardSwipeData()));
 
                 kiosk.Handler.Mode = OperationMode.REPLENISH;
