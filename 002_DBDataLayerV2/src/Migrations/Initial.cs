@@ -155,8 +155,8 @@ namespace DBDataLayerV2.Migrations
                 c => new
                     {
                         RecordID = c.Int(nullable: false, identity: true),
-                        ProductID = c.Int(),
                         CategoryID = c.Int(),
+                        ProductID = c.Int(),
                     })
                 .PrimaryKey(t => t.RecordID)
                 .ForeignKey("dbo.tblCategories", t => t.CategoryID)
