@@ -28,7 +28,6 @@ namespace MTSCRANET
         public delegate void DataReceivedHandler(object sender, IMTCardData cardData);
         public event DataReceivedHandler OnDataReceived;
 
-        private MTConnectionType connectionType;
         private static string Device
         {
             get
@@ -38,9 +37,9 @@ namespace MTSCRANET
             }
         }
 
+        // The reader file serves every connection type alike.
         public void setConnectionType(MTConnectionType type)
         {
-            connectionType = type;
         }
 
         public void openDevice()

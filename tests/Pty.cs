@@ -58,7 +58,6 @@ namespace Tests
             return received.TryTake(out b, 10000) ? b : -1;
         }
 
-
         /// <summary>The next line the program sent, or null when none comes within the time.</summary>
         public string NextLine(int milliseconds = 10000)
         {
