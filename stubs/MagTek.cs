@@ -47,7 +47,8 @@ namespace MTSCRANET
             string device = Device;
             if (device == null)
                 return;
-            new Thread(() => readSwipes(device)) { IsBackground = true }.Start();
+            long end = new FileInfo(device).Length;
+            new Thread(() => readSwipes(device, end)) { IsBackground = true }.Start();
         }
 
         public string getDeviceSerial()
@@ -55,11 +56,14 @@ namespace MTSCRANET
             return Device == null ? string.Empty : Path.GetFileNameWithoutExtension(Device);
         }
 
-        // Follows the file like "tail -f": a line is a swipe once its newline has arrived.
-        private void readSwipes(string device)
+        // Follows the file like "tail -f", from where it ended when the device was opened: a line
+        // is a swipe once its newline has arrived.
+        private void readSwipes(string device, long end)
         {
             using (var reader = new StreamReader(new FileStream(device, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
+                if (reader.BaseStream.CanSeek)
+                    reader.BaseStream.Seek(end, SeekOrigin.Begin);
                 var line = new StringBuilder();
                 while (true)
                 {

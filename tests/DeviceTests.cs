@@ -154,11 +154,13 @@ namespace Tests
         [Fact]
         public void MagTekReaderRaisesSwipesAndAnswersItsSerial()
         {
-            File.WriteAllText("B47A3C21.swipes", "");
+            File.WriteAllText("B47A3C21.swipes", ";5500=2612?|ffff0001|;5500********0004=2612?\n");
             access.UpdateOrAddHardwareInfo("MagStripeReader", "MagTek", "USB+DLL", "K3MTB47A3C21", "SecurMag", "POS HID");
-            var scanner = new MagTekMagnePrintScanner(access);
+            // Made as the configuration program makes it: the swipe already in the file is not raised.
+            var scanner = new MagTekMagnePrintScanner();
             var swipes = new BlockingCollection<CardSwipeData>();
             scanner.MagstripeScanned += (s, e) => swipes.Add(e.Data);
+            scanner.ConfigureDevice(access);
             long before = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
 
             File.AppendAllText("B47A3C21.swipes", "9f00aa|ffff9876|\n;4111=2512?|ffff1234abc|;4111********1111=2512?\n");

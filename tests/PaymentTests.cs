@@ -345,6 +345,21 @@ namespace Tests
             }
             using (var kiosk = new Kiosk())
                 Assert.False(kiosk.Handler.EnableValidator());
+
+            // The validator's state is passed on by the handler.
+            using (var device = new Pty("COM28"))
+            {
+                var validator = new PyramidApex7000Validator(true, new Logger(LoggingLevel.INFORMATION), "COM28");
+                validator.Start();
+                using (var kiosk = new Kiosk(validator: validator))
+                {
+                    var states = new BlockingCollection<ValidatorState>();
+                    kiosk.Handler.ValidatorStateChanged += (s, e) => states.Add(e.State);
+                    device.Send("STATE 2\n");
+                    Assert.Equal(ValidatorState.Accepting, states.Next());
+                }
+                validator.Stop();
+            }
         }
     }
 }

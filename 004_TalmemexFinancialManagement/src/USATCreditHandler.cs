@@ -167,6 +167,7 @@ namespace Talmemex.FinancialManagement
         {
           _validator.BillInserted += new EventHandler<BillValidatorEventArgs>(_validator_BillInserted);
           _validator.BillEscrowed += new EventHandler<BillValidatorEventArgs>(_validator_BillEscrowed);
+          _validator.ValidatorStateChanged += new EventHandler<ValidatorStateEventArgs>(_validator_ValidatorStateChanged);
         }
       }
     }

@@ -60,9 +60,9 @@ namespace TemperatureSensorBoard
             try
             {
                 com = new SerialPort(port, 9600, Parity.None, 8, StopBits.One);
+                com.Open();
             }
             catch { return; }
-            com.Open();
             byte[] req = { (byte)'A' };
             byte[] reply = new byte[100];
 
