@@ -112,17 +112,17 @@ namespace Tests
             {
                 Assert.Equal("scanned MORE, info Bo Ng bo@example.com 1000 77 88", kiosk.Swipe(Kiosk.Loyalty));
                 Assert.Equal("unexpected", kiosk.Events.Next());
-                kiosk.Handler.Mode = OperationMode.BATCH;
-                kiosk.Swipe(Kiosk.Credit);
-                Assert.Equal("unexpected", kiosk.Events.Next());
 
-                // The handler caches the card after raising the event; the next swipe is handled
-                // once that is done.
+                // The handler caches the card after raising the event; the next swipe, here in
+                // BATCH mode, is handled once that is done.
                 kiosk.Handler.Mode = OperationMode.INFO;
                 kiosk.Swipe(Kiosk.Credit);
                 kiosk.Swipe(Kiosk.Loyalty);
                 Assert.Equal(new[] { "expected", "expected" }, new[] { kiosk.Events.Next(), kiosk.Events.Next() });
                 Assert.False(kiosk.Handler.setCachedData(new CardSwipeData()));
+                kiosk.Handler.Mode = OperationMode.BATCH;
+                kiosk.Swipe(Kiosk.Credit);
+                Assert.Equal("unexpected", kiosk.Events.Next());
 
                 kiosk.Handler.Mode = OperationMode.REPLENISH;
                 Assert.True(kiosk.Handler.setCachedData(new CardSwipeData()));
