@@ -37,14 +37,14 @@ namespace Tests
             db.DeleteAllVirtualMachines();
             db.DeleteAllCategories();
             db.AddCategory(5, "Drinks");
-            int drinks = db.GetAllCategories().Single().CategoryID;
+            Assert.Equal(5, db.GetAllCategories().Single().CategoryID);
             var water = Product(11, "Water", "0123", "0456");
-            water.ProductCategories = new[] { new ProductCategory(drinks, 0, null) };
+            water.ProductCategories = new[] { new ProductCategory(0, 11, new Category(5, "Drinks")) };
             var vm = AddMachine("M1", Temp(2), water, Product(12, "Chips"));
             AddMachine("M2", null);
 
             var one = db.GetVirtualMachine(vm.VirtualMachineID);
-            Assert.Equal(new object[] { "Machine M1", "TEL-M1", "M1" }, new object[] { one.Name, one.TelemeterID, one.AssetID });
+            Assert.Equal(new object[] { "Machine M1", "TEL-M1", "M1", new DateTime(2026, 1, 1) }, new object[] { one.Name, one.TelemeterID, one.AssetID, one.LastDex });
             Assert.Equal(new object[] { 600, 8, 12, true, 2 }, new object[] { one.Temp.WarningDuration, one.Temp.MaxTempWarning, one.Temp.MaxTempShutdown, one.Temp.TemperatureControlEnabled, one.Temp.TempSensorID });
             var p = one.Products.Single(x => x.ProductID == 11);
             Assert.Equal(new[] { "0123", "0456" }, p.ProductBarcodes.Select(b => b.Barcode).OrderBy(b => b));
@@ -74,16 +74,31 @@ namespace Tests
         public void ProductsAreUpdatedAndDeletedPerMachine()
         {
             db.DeleteAllVirtualMachines();
-            var vm = AddMachine("M3", null, Product(21, "Tea", "9"), Product(22, "Cola"));
-            var tea = db.GetProduct(vm.VirtualMachineID, 21);
+            db.AddCategory(31, "Snacks");
+            db.AddCategory(32, "Drinks");
+            var tea = Product(21, "Tea", "9", "10");
+            tea.ProductCategories = new[] { new ProductCategory(0, 21, new Category(31, "Snacks")), new ProductCategory(0, 21, new Category(32, "Drinks")) };
+            var vm = AddMachine("M3", null, tea, Product(22, "Cola"));
+            tea = db.GetProduct(vm.VirtualMachineID, 21);
             tea.Name = "Green tea";
             tea.Price = 2.5;
             db.UpdateProduct(vm.VirtualMachineID, tea);
             db.AddProductBarcode(22, "77");
 
-            Assert.Equal(new object[] { "Green tea", 2.5, "9" }, new object[] { db.GetProduct(vm.VirtualMachineID, 21).Name, db.GetProduct(vm.VirtualMachineID, 21).Price, db.GetProduct(vm.VirtualMachineID, 21).ProductBarcodes.Single().Barcode });
+            tea = db.GetProduct(vm.VirtualMachineID, 21);
+            Assert.Equal(new object[] { "Green tea", 2.5, "10 9", "Drinks Snacks" }, new object[] { tea.Name, tea.Price,
+                string.Join(" ", tea.ProductBarcodes.Select(b => b.Barcode).OrderBy(b => b)), string.Join(" ", tea.ProductCategories.Select(c => c.Category.Name).OrderBy(n => n)) });
             Assert.Equal("77", db.GetAllProductBarcodes(22).Single().Barcode);
             Assert.Equal(0, db.GetProduct(vm.VirtualMachineID + 1, 21).ProductID);
+
+            db.DeleteAllProductBarcodes(21);
+            db.DeleteAllProductCategories(21);
+            Assert.Empty(db.GetAllProductBarcodes(21));
+            Assert.Empty(db.GetAllProductCategories(21));
+            db.DeleteVirtualMachineProduct(vm.VirtualMachineID, 22);
+            Assert.Equal(new[] { 21 }, db.GetAllProducts(vm.VirtualMachineID).Select(x => x.ProductID));
+            db.UpdateVirtualMachineProducts(vm.VirtualMachineID, new[] { Product(21, "Tea"), Product(22, "Cola") });
+            Assert.Equal(new[] { 21, 22 }, db.GetAllProducts(vm.VirtualMachineID).Select(x => x.ProductID).OrderBy(x => x));
 
             db.DeleteProduct(vm.VirtualMachineID, 21);
             Assert.Equal(new[] { 22 }, db.GetAllProducts(vm.VirtualMachineID).Select(x => x.ProductID));
@@ -100,7 +115,7 @@ namespace Tests
             db.UpdateOrAddHardwareInfo("BillValidator", "Pyramid", "RS-232", "S2", "Apex", "USB Serial Port", "PID_6001", "");
 
             var info = db.GetHardwareInfo("billvalidator");
-            Assert.Equal(new object[] { "MEI", "RS-232", "BillValidator", "S2", "Apex", "USB Serial Port\nPID_6001\n" },
+            Assert.Equal(new object[] { "Pyramid", "RS-232", "BillValidator", "S2", "Apex", "USB Serial Port\nPID_6001\n" },
                 new object[] { info.MFG.MFGName, info.ConnType.TypeName, info.HWType.TypeName, info.SerialNumber, info.Model, info.DeviceSearchString });
             Assert.Single(db.GetAllHardwareInfo());
             Assert.Contains(db.GetAllManufacturers(), m => m.MFGName == "MEI");
@@ -108,10 +123,11 @@ namespace Tests
             Assert.Contains(db.GetAllHardwareTypes(), t => t.TypeName == "BillValidator");
             Assert.Null(db.GetHardwareInfo("NoSuchType"));
 
-            int recordID;
-            using (var context = new EvtaVanDBContextV2())
-                recordID = context.tblHardwareInfo.Single().RecordID;
-            Assert.Equal("Apex", db.GetHardwareInfo(recordID).Model);
+            int recordID = db.GetAllHardwareInfo().Single().RecordID;
+            info = db.GetHardwareInfo(recordID);
+            info.Model = "Apex 7000";
+            db.UpdateHardwareInfo(info);
+            Assert.Equal("Apex 7000", db.GetHardwareInfo("BillValidator").Model);
             Assert.Null(db.GetHardwareInfo(recordID + 1).MFG);
         }
 
@@ -120,13 +136,14 @@ namespace Tests
         public void ServiceCredentialsAreInsertedThenReplaced()
         {
             db.DeleteAllServiceNames();
-            db.InsertOrUpdateServiceCredential("Financial_Login", "user", "pass", "http://a", "", true);
-            db.InsertOrUpdateServiceCredential("Financial_Login", "user2", "pass2", "http://b", "CERT", false);
+            db.InsertOrUpdateServiceCredential("Financial_Login", "user", "pass", "http://a", "", false);
+            db.InsertOrUpdateServiceCredential("Financial_Login", "user2", "pass2", "http://b", "CERT", true);
 
             var cred = db.GetServiceCredential("Financial_Login");
-            Assert.Equal(new object[] { "Financial_Login", "user2", "pass2", "http://b", "CERT" },
-                new object[] { cred.NameOfService.Name, cred.Username, cred.Password, cred.EndpointURL, cred.CertificateString });
-            Assert.Single(db.GetAllServiceCredentials());
+            Assert.Equal(new object[] { "Financial_Login", "user2", "pass2", "http://b", "CERT", true },
+                new object[] { cred.NameOfService.Name, cred.Username, cred.Password, cred.EndpointURL, cred.CertificateString, cred.IsTest });
+            Assert.True(db.GetAllServiceCredentials().Single().IsTest);
+            Assert.True(db.GetServiceCredential(db.GetAllServiceCredentials().Single().RecordID).IsTest);
             Assert.Equal(0, db.GetServiceCredential("Nothing").NameOfService.RecordID);
             Assert.Null(db.GetServiceCredentials("Nothing"));
 
@@ -212,6 +229,11 @@ namespace Tests
             Assert.Equal(0, db.getSalesValueByType("9", DatabaseDataAccessV2.ESalesType.eTotal, t0.AddSeconds(-1)));
             Assert.Equal(300, db.getSalesValue("A1", "7", t0.AddSeconds(-1)));
             Assert.Equal(1, db.getSalesCount("A1", "7", t0));
+
+            var sale = db.GetAllSales().Single(s => s.TransactionID == 3);
+            sale.Selection = "B5";
+            db.UpdateOption(sale);
+            Assert.Equal("B5", db.GetAllSales().Single(s => s.TransactionID == 3).Selection);
         }
 
         [Fact]

@@ -155,8 +155,9 @@ namespace Tests
 
             db.DeleteAllVirtualMachines();
             db.AddVirtualmachine("M", "TEL-7", "7", LastDex);
-            access.AddLastDexDate(t0, "TEL-7");
+            Assert.True(access.AddLastDexDate(t0, "TEL-7"));
             Assert.Equal(t0, access.GetLastDexDate("TEL-7"));
+            Assert.False(access.AddLastDexDate(t0, "TEL-NONE"));
         }
 
         // J14: kiosk settings, credentials and the hardware registry.
@@ -179,7 +180,7 @@ namespace Tests
 
             access.InsertOrUpdateServiceCredential("Financial_Login", "user", "pass", "http://127.0.0.1:1/ec2", "", true);
             var fin = access.getFinancialService();
-            Assert.Equal(new object[] { "user", "pass", "http://127.0.0.1:1/ec2", "" }, new object[] { fin.Username, fin.Password, fin.Endpoint, fin.Certificate });
+            Assert.Equal(new object[] { "user", "pass", "http://127.0.0.1:1/ec2", "", true }, new object[] { fin.Username, fin.Password, fin.Endpoint, fin.Certificate, fin.IsTest });
             Assert.Equal("http://127.0.0.1:1/ec2", access.GetServiceEndpoint("Financial_Login"));
             Assert.Equal("", access.GetServiceEndpoint("Loyalty_Login"));
             Assert.True(access.GetServiceID("Financial_Login") > 0);

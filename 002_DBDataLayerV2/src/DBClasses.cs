@@ -65,8 +65,7 @@ namespace DBDataLayerV2
         /// </summary>
         public int? VirtualMachineID { get; private set; }
         /// <summary>
-        /// Assigning VM also sets VirtualMachineID. Assigning null throws NullReferenceException,
-        /// so detach by other means.
+        /// Assigning VM also sets VirtualMachineID; assigning null clears it.
         /// </summary>
         public virtual tblVirtualMachines_VirtualMachine VM
         {
@@ -74,7 +73,7 @@ namespace DBDataLayerV2
             set
             {
                 _vm = value;
-                this.VirtualMachineID = _vm.VirtualMachineID;
+                this.VirtualMachineID = _vm?.VirtualMachineID;
             }
         }
 
@@ -103,8 +102,7 @@ namespace DBDataLayerV2
         public int RecordID { get; set; }
         public int? ProductID { get; private set; }
         /// <summary>
-        /// Setting Product copies its ProductID; a null value throws, and a product not yet saved
-        /// may give id 0.
+        /// Setting Product copies its ProductID, or null; a product not yet saved may give id 0.
         /// </summary>
         public virtual tblProduct_Product Product
         {
@@ -112,7 +110,7 @@ namespace DBDataLayerV2
             set
             {
                 _product = value;
-                this.ProductID = _product.ProductID;
+                this.ProductID = _product?.ProductID;
             }
         }
         public string Barcode { get; set; }
@@ -136,7 +134,7 @@ namespace DBDataLayerV2
         public int RecordID { get; set; }
         public int? ProductID { get; private set; }
         /// <summary>
-        /// Setting Product copies its ProductID; a null value throws.
+        /// Setting Product copies its ProductID, or null.
         /// </summary>
         public virtual tblProduct_Product Product
         {
@@ -144,7 +142,7 @@ namespace DBDataLayerV2
             set
             {
                 _product = value;
-                this.ProductID = _product.ProductID;
+                this.ProductID = _product?.ProductID;
             }
         }
         public int? CategoryID { get; private set; }

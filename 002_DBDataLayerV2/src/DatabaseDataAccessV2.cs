@@ -275,6 +275,7 @@ namespace DBDataLayerV2
                         var temp = db.tblTemperatura.Where(x => x.VirtualMachineID == rec.VirtualMachineID).FirstOrDefault();
                         vm.VirtualMachineID = rec.VirtualMachineID;
                         vm.Name = rec.Name;
+                        vm.LastDex = rec.LastDEX;
                         vm.TelemeterID = rec.TelemeterID;
                         vm.AssetID = rec.AssetID;
                         // Temp is always set, even when no temperature row exists, and then holds
@@ -807,7 +808,7 @@ namespace DBDataLayerV2
                             {
                                 foreach (var category in product.ProductCategories)
                                 {
-                                    var cat = db.tblCategories.Where(x => x.CategoryID == category.RecordID).FirstOrDefault();
+                                    var cat = db.tblCategories.Where(x => x.CategoryID == category.Category.CategoryID).FirstOrDefault();
 
                                     // Category links whose category cannot be found are skipped
                                     // without error.
@@ -884,7 +885,7 @@ namespace DBDataLayerV2
                         {
                             foreach (var category in product.ProductCategories)
                             {
-                                var cat = db.tblCategories.Where(x => x.CategoryID == category.RecordID).FirstOrDefault();
+                                var cat = db.tblCategories.Where(x => x.CategoryID == category.Category.CategoryID).FirstOrDefault();
 
                                 if (cat != null)
                                 {
@@ -1311,7 +1312,7 @@ namespace DBDataLayerV2
 
                     if (prod != null)
                     {
-                        foreach (var barcode in prod.Barcodes)
+                        foreach (var barcode in prod.Barcodes.ToList())
                         {
                             db.tblProductBarcodes.Remove(barcode);
                         }
@@ -1459,7 +1460,7 @@ namespace DBDataLayerV2
 
                     if (prod != null)
                     {
-                        foreach (var cat in prod.Categories)
+                        foreach (var cat in prod.Categories.ToList())
                         {
                             db.tblProductCategories.Remove(cat);
                         }
@@ -1864,8 +1865,7 @@ namespace DBDataLayerV2
                     }
 
                     // There is at most one hardware information row per hardware type, because the
-                    // lookup uses the type alone. When a row already exists, its manufacturer is
-                    // left unchanged, even if a different manufacturer name was passed in.
+                    // lookup uses the type alone.
                     var hwinfo = db.tblHardwareInfo.Where(x => x.HardwareID == type.HardwareID).FirstOrDefault();
                     /// if no hardware information exists for this hardwaretype id
                     if (hwinfo == null)
@@ -1873,6 +1873,7 @@ namespace DBDataLayerV2
                         hwinfo = db.tblHardwareInfo.Add(new tblHardwareInfo_HardwareInfo() { HardwareID = type.HardwareID, MFG = mfg });
                     }
                     /// update hardware information values regardless if created or found in the database
+                    hwinfo.MFG = mfg;
                     hwinfo.ConnectionID = conn.ConnectionID;
                     hwinfo.SerialNumber = serial;
                     hwinfo.Model = model;
@@ -1975,6 +1976,7 @@ namespace DBDataLayerV2
                             info.ConnType = new ConnectionType(rec.Connection.ConnectionID, rec.Connection.ConnectionType);
                             info.HWType = new HardwareType(rec.Hardware.HardwareID, rec.Hardware.HardwareType);
                         }
+                        info.RecordID = rec.RecordID;
                         info.DeviceSearchString = rec.DeviceSearchString;
                         info.Model = rec.Model;
                         info.SerialNumber = rec.SerialNumber;
@@ -2042,6 +2044,7 @@ namespace DBDataLayerV2
                         info.MFG = new Manufacturer(rec.mfg.MFGID, rec.mfg.Name);
                         info.ConnType = new ConnectionType(rec.cType.ConnectionID, rec.cType.ConnectionType);
                         info.HWType = new HardwareType(rec.hwType.HardwareID, rec.hwType.HardwareType);
+                        info.RecordID = rec.hwi.RecordID;
                         info.DeviceSearchString = rec.hwi.DeviceSearchString;
                         info.Model = rec.hwi.Model;
                         info.SerialNumber = rec.hwi.SerialNumber;
@@ -2352,6 +2355,7 @@ namespace DBDataLayerV2
                         sCredential.Password = rec.Password;
                         sCredential.CertificateString = rec.CertificateString;
                         sCredential.EndpointURL = rec.EndpointURL;
+                        sCredential.IsTest = rec.IsTestServer;
                     }
 
 
@@ -2396,6 +2400,7 @@ namespace DBDataLayerV2
                     sCredential.Password = cred.Password;
                     sCredential.EndpointURL = cred.EndpointURL;
                     sCredential.CertificateString = cred.CertificateString;
+                    sCredential.IsTest = cred.IsTestServer;
                     return sCredential;
                 }
             }
@@ -2431,6 +2436,7 @@ namespace DBDataLayerV2
                         credential.Password = serv.sc.Password;
                         credential.CertificateString = serv.sc.CertificateString;
                         credential.EndpointURL = serv.sc.EndpointURL;
+                        credential.IsTest = serv.sc.IsTestServer;
                         sCredentials.Add(credential);
                     }
                 }
@@ -3039,6 +3045,7 @@ namespace DBDataLayerV2
                         rec.TimeOfSale = sale.TimeOfSale;
                         rec.SaleTypeID = sale.SaleType;
                         rec.TransactionID = sale.TransactionID;
+                        rec.Selection = sale.Selection;
 
                         db.SaveChanges();
                     }

@@ -179,9 +179,8 @@ namespace DBDataLayerV2
             #endregion
 
             #region tblCategories
-            // No generated option is set here, so the Entity Framework key convention decides
-            // whether CategoryID is database-generated.
-            mb.Entity<tblCategories_Category>().HasKey(x => x.CategoryID);
+            mb.Entity<tblCategories_Category>().HasKey(x => x.CategoryID)
+                .Property(x => x.CategoryID).HasDatabaseGeneratedOption(DatabaseGeneratedOption.None);
 
             mb.Entity<tblCategories_Category>()
                 .Property(x => x.Name).IsRequired().HasMaxLength(250);

@@ -17,7 +17,7 @@ namespace DBDataLayerV2.Migrations
                 "dbo.tblCategories",
                 c => new
                     {
-                        CategoryID = c.Int(nullable: false, identity: true),
+                        CategoryID = c.Int(nullable: false),
                         Name = c.String(nullable: false, maxLength: 250),
                     })
                 .PrimaryKey(t => t.CategoryID);

@@ -586,8 +586,7 @@ namespace DBLayerV2Utilities.Utilities
 
         public bool AddLastDexDate(DateTime time, string machID)
         {
-            db.AddLastDexDate( time, machID);
-            return true;
+            return db.AddLastDexDate( time, machID);
         }
 
         public string getCashlessSerial()
