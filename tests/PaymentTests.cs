@@ -284,7 +284,7 @@ namespace Tests
             using (var kiosk = new Kiosk(", \"NewUsername\": \"kiosk2\", \"NewPassword\": \"rotated\""))
             {
                 var stored = kiosk.Access.getFinancialService();
-                Assert.Equal(new[] { "kiosk2", "rotated", "http://127.0.0.1:18732/ec2" }, new[] { stored.Username, stored.Password, stored.Endpoint });
+                Assert.Equal(new object[] { "kiosk2", "rotated", "http://127.0.0.1:18732/ec2", true }, new object[] { stored.Username, stored.Password, stored.Endpoint, stored.IsTest });
                 kiosk.Swipe(Kiosk.Loyalty);
                 Assert.Equal("unexpected", kiosk.Events.Next());
             }
