@@ -14,7 +14,9 @@ namespace Tests
     sealed class Pty : IDisposable
     {
         readonly Process socat;
-        readonly FileStream device;
+        // Reading and writing go through their own streams: a FileStream is not safe for a read
+        // on one thread and a write on another.
+        readonly FileStream device, output;
         readonly BlockingCollection<byte> received = new BlockingCollection<byte>();
         readonly StringBuilder line = new StringBuilder();
 
@@ -25,7 +27,8 @@ namespace Tests
             socat = Process.Start(new ProcessStartInfo("socat", string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={0}.dev", port)) { UseShellExecute = false });
             for (int i = 0; i < 100 && !(File.Exists(port) && File.Exists(port + ".dev")); i++)
                 Thread.Sleep(100);
-            device = new FileStream(port + ".dev", FileMode.Open, FileAccess.ReadWrite);
+            device = new FileStream(port + ".dev", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            output = new FileStream(port + ".dev", FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
             new Thread(() =>
             {
                 var buffer = new byte[256];
@@ -47,8 +50,8 @@ namespace Tests
 
         public void Write(byte[] data)
         {
-            device.Write(data, 0, data.Length);
-            device.Flush();
+            output.Write(data, 0, data.Length);
+            output.Flush();
         }
 
         /// <summary>The next byte the program sent, or -1 after ten seconds without one.</summary>
@@ -89,6 +92,7 @@ namespace Tests
                 socat.Kill();
             socat.WaitForExit(5000);
             device.Dispose();
+            output.Dispose();
         }
     }
 }
