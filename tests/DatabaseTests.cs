@@ -79,6 +79,7 @@ namespace Tests
             var tea = Product(21, "Tea", "9", "10");
             tea.ProductCategories = new[] { new ProductCategory(0, 21, new Category(31, "Snacks")), new ProductCategory(0, 21, new Category(32, "Drinks")) };
             var vm = AddMachine("M3", null, tea, Product(22, "Cola"));
+            var other = AddMachine("M4", null, Product(23, "Juice"));
             tea = db.GetProduct(vm.VirtualMachineID, 21);
             tea.Name = "Green tea";
             tea.Price = 2.5;
@@ -97,6 +98,8 @@ namespace Tests
             Assert.Empty(db.GetAllProductCategories(21));
             db.DeleteVirtualMachineProduct(vm.VirtualMachineID, 22);
             Assert.Equal(new[] { 21 }, db.GetAllProducts(vm.VirtualMachineID).Select(x => x.ProductID));
+            Assert.Equal(new[] { "21:" + vm.VirtualMachineID, "22:0", "23:" + other.VirtualMachineID },
+                db.GetAllProducts().Where(x => x.ProductID > 20).Select(x => x.ProductID + ":" + x.VirtualMachineID));
             db.UpdateVirtualMachineProducts(vm.VirtualMachineID, new[] { Product(21, "Tea"), Product(22, "Cola") });
             Assert.Equal(new[] { 21, 22 }, db.GetAllProducts(vm.VirtualMachineID).Select(x => x.ProductID).OrderBy(x => x));
 

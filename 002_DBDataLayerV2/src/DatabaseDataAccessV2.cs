@@ -1091,10 +1091,7 @@ namespace DBDataLayerV2
                         product.Price = p.pr.Price;
                         product.Tax = p.pr.Tax;
                         product.PriceWithTax = p.pr.PriceWithTax;
-                        // A product whose VirtualMachineID is null throws here. The exception is
-                        // routed to the handler, and only the products read before it are
-                        // returned.
-                        product.VirtualMachineID = p.pr.VirtualMachineID.Value;
+                        product.VirtualMachineID = p.pr.VirtualMachineID.GetValueOrDefault();
                         foreach (var b in p.bList)
                         {
                             ProductBarcode barcode = new ProductBarcode(b.RecordID, b.ProductID.GetValueOrDefault(), b.Barcode);
