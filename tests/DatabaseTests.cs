@@ -132,6 +132,8 @@ namespace Tests
             db.UpdateHardwareInfo(info);
             Assert.Equal("Apex 7000", db.GetHardwareInfo("BillValidator").Model);
             Assert.Null(db.GetHardwareInfo(recordID + 1).MFG);
+            db.UpdateOrAddHardwareInfo("BillValidator", "Pyramid", "RS-232", "S2", "Apex", "Port {1}", "", "");
+            Assert.Equal("Port {1}\n\n", db.GetHardwareInfo("BillValidator").DeviceSearchString);
         }
 
         // J5: service names and credentials.
@@ -178,6 +180,7 @@ namespace Tests
             Assert.Equal(new[] { "m3", "m1", "m2" }, db.GetAllLogs(0, 10, true, false, false, false, true).Logs.Select(l => l.Message));
             Assert.Equal(new[] { "m3" }, db.GetAllLogs(0, 1, false, false, true, false).Logs.Select(l => l.Message));
             Assert.Equal("", db.GetAllLogs(10, 5, false, false, false, true).Logs.Single().Message);
+            Assert.Equal(new[] { "m2", "m3" }, db.GetAllLogs(1, 5, false, false, false, false).Logs.Select(l => l.Message));
 
             var first = db.GetAllLogs().Single(l => l.Message == "m1");
             Assert.Equal(new object[] { "meta", "ex", t0 }, new object[] { db.GetLog(first.RecordID).Metadata, db.GetLog(first.RecordID).ExceptionData, db.GetLog(first.RecordID).Timestamp });

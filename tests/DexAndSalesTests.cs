@@ -47,12 +47,12 @@ namespace Tests
         }
 
         [Fact]
-        public void LastOfAnEmptyCollectionWritesOneEmptyDex()
+        public void LastOfAnEmptyCollectionWritesNoDex()
         {
             var doc = new XmlDocument();
             doc.LoadXml(new VDIEngine().getDex_message("T", "P", "C", "", "", "LAST", "", "", new[] { new vdiDEXCollection() }));
-            Assert.Equal("1", ((XmlElement)doc.SelectSingleNode("//DexCollection")).GetAttribute("RecordsCount"));
-            Assert.Equal("", doc.SelectSingleNode("//RawDEX").InnerText);
+            Assert.Equal("0", ((XmlElement)doc.SelectSingleNode("//DexCollection")).GetAttribute("RecordsCount"));
+            Assert.Null(doc.SelectSingleNode("//DEX"));
         }
 
         // J32: totals and tax are summed in dollars and rounded once, then given in cents.

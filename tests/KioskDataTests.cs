@@ -150,8 +150,8 @@ namespace Tests
             access.AddDEXEvent(DEXEventTypes.DEX_BILL_ADDED_5, "", t0, 0);
             access.AddDEXEvent(DEXEventTypes.DEX_BILL_ADDED_5, "", t0.AddDays(-2), 0);
             access.AddDEXEvent(DEXEventTypes.DEX_DOOR_OPEN, "", t0, 7);
-            Assert.Equal(1, access.getDEXEventCount("any", since, DEXEventTypes.DEX_BILL_ADDED_5));
-            Assert.Equal("7", db.GetAllDexEvents().Single(e => e.EventType == DEXEventTypes.DEX_DOOR_OPEN).TelemeterID);
+            Assert.Equal(new[] { 1, 0, 1 }, new[] { access.getDEXEventCount("0", since, DEXEventTypes.DEX_BILL_ADDED_5),
+                access.getDEXEventCount("0", since, DEXEventTypes.DEX_DOOR_OPEN), access.getDEXEventCount("7", since, DEXEventTypes.DEX_DOOR_OPEN) });
 
             db.DeleteAllVirtualMachines();
             db.AddVirtualmachine("M", "TEL-7", "7", LastDex);

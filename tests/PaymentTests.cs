@@ -330,8 +330,8 @@ namespace Tests
                     device.Send("STACKED 5\nSTACKED 20\n");
                     Assert.Equal(new[] { "inserted 5", "inserted 20" }, new[] { bills.Next(), bills.Next() });
                     Assert.Equal(25, kiosk.Handler.ValidatorAmount);
-                    Assert.True(Waiting.Until(() => kiosk.Access.getDEXEventCount("", DateTime.Now.AddMinutes(-5), DEXEventTypes.DEX_BILL_ADDED_20) == 1));
-                    Assert.Equal(1, kiosk.Access.getDEXEventCount("", DateTime.Now.AddMinutes(-5), DEXEventTypes.DEX_BILL_ADDED_5));
+                    Assert.True(Waiting.Until(() => kiosk.Access.getDEXEventCount("0", DateTime.Now.AddMinutes(-5), DEXEventTypes.DEX_BILL_ADDED_20) == 1));
+                    Assert.Equal(1, kiosk.Access.getDEXEventCount("0", DateTime.Now.AddMinutes(-5), DEXEventTypes.DEX_BILL_ADDED_5));
                     kiosk.Handler.ConsumeValidatorCash();
                     Assert.Equal(0, kiosk.Handler.ValidatorAmount);
 

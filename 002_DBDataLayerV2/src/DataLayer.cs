@@ -55,10 +55,11 @@ namespace DBDataLayerV2
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace(ex, true);
 
                 // The last frame is the outermost method on the exception's trace, not the one
-                // that threw. With zero frames GetFrame(0) returns null, so the next line throws
-                // into the empty catch.
+                // that threw. With zero frames GetFrame(0) returns null: the file is reported as
+                // unavailable, the inner exception is still added, and the method lookup below
+                // throws into the empty catch.
                 System.Diagnostics.StackFrame stackFrame = stackTrace.FrameCount > 0 ? stackTrace.GetFrame(stackTrace.FrameCount - 1) : stackTrace.GetFrame(0);
-                if (stackFrame.GetFileName() != null)
+                if (stackFrame?.GetFileName() != null)
                 {
                     // Only backslash is treated as a separator, so a path using forward slashes
                     // yields one segment and keeps the "null" defaults.

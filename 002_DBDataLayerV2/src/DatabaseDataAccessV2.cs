@@ -175,7 +175,7 @@ namespace DBDataLayerV2
                 using (EvtaVanDBContextV2 db = new EvtaVanDBContextV2())
                 {
                     var rec = db.tblVirtualMachines.Where(x => x.VirtualMachineID == virtualMachineID).FirstOrDefault();
-                    var tmp = db.tblTemperatura.Where(x => x.VirtualMachineID == rec.VirtualMachineID).FirstOrDefault();
+                    var tmp = db.tblTemperatura.Where(x => x.VirtualMachineID == virtualMachineID).FirstOrDefault();
                     if (rec != null)
                     {
                         rec.Name = name;
@@ -1877,7 +1877,7 @@ namespace DBDataLayerV2
                     // The three search parts are stored as one string, each on its own line. For
                     // example, search "A", subsearch "B" and exclusion "C" are stored as
                     // "A\nB\nC". A reader has to split on '\n' to get them back.
-                    hwinfo.DeviceSearchString = string.Format($"{search}\n{subsearch}\n{exclusion}");
+                    hwinfo.DeviceSearchString = $"{search}\n{subsearch}\n{exclusion}";
 
                     db.SaveChanges();
                 }
@@ -2342,7 +2342,7 @@ namespace DBDataLayerV2
                 using (EvtaVanDBContextV2 db = new EvtaVanDBContextV2())
                 {
                     var rec = db.tblServiceCredentials.Where(x => x.ServiceCredentialID == serviceCredentialID).FirstOrDefault();
-                    var sName = db.tblServiceNames.Where(x => x.ServiceNameID == rec.ServiceName.ServiceNameID).FirstOrDefault();
+                    var sName = rec == null ? null : db.tblServiceNames.Where(x => x.ServiceNameID == rec.ServiceName.ServiceNameID).FirstOrDefault();
 
                     if (rec != null && sName != null)
                     {
@@ -2653,7 +2653,9 @@ namespace DBDataLayerV2
             {
                 using (EvtaVanDBContextV2 db = new EvtaVanDBContextV2())
                 {
-                    var allLogs = db.tblLogs.Select(x => x);
+                    // Logs are in time order unless a flag below sorts them otherwise, since a
+                    // page can only be skipped to on sorted input.
+                    var allLogs = db.tblLogs.OrderBy(x => x.Timestamp).Select(x => x);
 
                     // The total is counted before ordering and paging, so it is the size of the
                     // whole table, not of the page.
@@ -3368,7 +3370,7 @@ namespace DBDataLayerV2
             }
             catch
             {
-
+                return false;
             }
             return true;
         }

@@ -332,7 +332,6 @@ namespace KioskConfigurationUtility
                 // Must be set before switching tabs, or the selection handler sends the user back
                 // to Selections.
                 configured = true;
-                tabCon.SelectedItem = tabInfo;
 
                 foreach (ComboBox cb in servCredBoxes)
                 {
@@ -387,6 +386,9 @@ namespace KioskConfigurationUtility
                 Access.AddOptionData(option: "RemoteDEXAllowed", value: allowed ? "TRUE" : "FALSE", optionID: 104);
                 Access.AddOptionData(option: "SendDEXData", value: cmboRemoteDEX.SelectedIndex == 0 ? "TRUE" : "FALSE", optionID: 106);
                 Access.AddOptionData(option: "SendSalesData", value:  cmboRemoteAcc.SelectedIndex == 0 ? "TRUE" : "FALSE", optionID: 107);
+                // Switched after saving: the Hardware Info tab configures the device libraries
+                // from the hardware rows just saved.
+                tabCon.SelectedItem = tabInfo;
                 btnSave.Content = "Save and Exit";
                 btnSave.IsEnabled = true;
             }

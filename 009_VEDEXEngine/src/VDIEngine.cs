@@ -280,13 +280,12 @@ namespace VEDEXEngine
                     }                    
                 }
 
-                if (set == enumReturnSet.LAST)
+                if (set == enumReturnSet.LAST && data.DexFiles.Count > 0)
                 {
                     recordCount = 1;
                     // With LAST only one DEX element is written, holding the last string seen in
-                    // the loop, so the most recent record given the list's oldest-first order. If
-                    // DexFiles is empty, dex is still "" and an empty DEX element is written
-                    // anyway with RecordsCount 1.
+                    // the loop, so the most recent record given the list's oldest-first order. An
+                    // empty DexFiles writes no DEX element and RecordsCount 0.
                     tag.AppendChild(mkDexTag(doc, dex));
                 }
                 
@@ -299,10 +298,10 @@ namespace VEDEXEngine
             }
             catch (Exception)
             {
-                // This value is never written anywhere. On an exception the element is returned
-                // with whatever DEX children were already appended and without the RecordsCount
-                // attribute.
+                // This value is never written anywhere. The exception goes on to the caller, so
+                // no document is made from a collection that could not be built.
                 recordCount = 66;
+                throw;
             }
             
 

@@ -674,12 +674,12 @@ namespace DBLayerV2Utilities.Utilities
         }
 
         /// <summary>
-        /// MachID is not used in the filter, so events from all machines are counted.
+        /// Counts the events of the machine whose ID AddDEXEvent stored, e.g. "0".
         /// </summary>
         public int getDEXEventCount(string MachID, DateTime since, string type)
         {
             var events = from le in db.GetAllDexEvents()
-                         where le.EventType == type && le.TimeStamp > since
+                         where le.TelemeterID == MachID && le.EventType == type && le.TimeStamp > since
                          select le;
       
             return events == null ? 0 : events.Count();
