@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using DBDataLayerV2;
 using DBLayerV2Utilities.Utilities;
@@ -147,6 +148,7 @@ namespace Tests
                 Assert.Equal(ValidatorState.Accepting, states.Next());
                 Assert.Equal("Bill jammed", errors.Next());
                 validator.Stop();
+                Assert.True(validator.DisableAll());
             }
         }
 
@@ -244,6 +246,9 @@ namespace Tests
 
             poll();
             Assert.Equal("close", events.Next());
+            // A request the board leaves unanswered is sent again once the read window ends.
+            Assert.Equal('A', device.NextByte());
+            poll();
             Assert.Equal(new[] { 20, 65535, 30, 40, 50 }, Array.ConvertAll(board.Temperatures, t => t.Temperature));
             Assert.Equal(new[] { 1, 1 }, new[] { board.Temperatures[0].ID, board.Temperatures[0].MachineID });
 
@@ -276,6 +281,10 @@ namespace Tests
             Assert.Equal(new[] { "violation 1 M1", "warning 1 M1" }, new[] { events.Next(), events.Next() });
             var dex = new DatabaseDataAccessV2().GetAllDexEvents();
             Assert.Equal(new[] { "DOOR_CLOSE", "DOOR_OPEN" }, Array.ConvertAll(dex, e => e.EventType));
+
+            // The board going away ends the polling with a logged error, not the process.
+            device.Dispose();
+            Assert.True(Waiting.Until(() => new DatabaseDataAccessV2().GetAllLogs().Any(l => l.Message == "Sensor board port failed" && l.Note == "COM26")));
         }
     }
 }

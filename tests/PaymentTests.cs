@@ -232,6 +232,32 @@ namespace Tests
             }
         }
 
+        sealed class FailingOnceJob : iDelayedExecution
+        {
+            public int Runs;
+            public bool JobFinished { get; private set; }
+            public DateTime AllowNextTry { get { return DateTime.MinValue; } }
+
+            public void DoTask()
+            {
+                if (++Runs == 1)
+                    throw new InvalidOperationException("service down");
+                JobFinished = true;
+            }
+        }
+
+        [Fact]
+        public void AJobThatThrowsIsRetriedAndTheJobsAfterItRun()
+        {
+            var failing = new FailingOnceJob();
+            var next = new FailingOnceJob { Runs = 1 };
+            var jobs = new VEJobList();
+            jobs.addJob(failing);
+            jobs.addJob(next);
+            Assert.True(Waiting.Until(() => failing.JobFinished && next.JobFinished));
+            Assert.Equal(2, failing.Runs);
+        }
+
         // J21: leaving a mode with an open authorization cancels it at the service.
         [Fact]
         public void LeavingAModeCancelsTheOpenAuthorization()
@@ -265,6 +291,10 @@ namespace Tests
                 kiosk.Handler.AddCredit(500);
                 Assert.Equal("refilled RES_OK Credit 500", kiosk.Events.Next());
                 Assert.Equal(1500, kiosk.Server.Settings.Cards[1].Balance);
+                kiosk.Stop();
+                kiosk.Handler.AddCredit(500);
+                Assert.Equal("refilled RES_FAILED Credit 500", kiosk.Events.Next());
+                kiosk.Start();
 
                 kiosk.Handler.Mode = OperationMode.REPLENISH_CASH;
                 kiosk.Swipe(Kiosk.PoorLoyalty);

@@ -142,6 +142,7 @@ namespace Talmemex.Devices.Readers.BarcodeScanner
                     Stop();
                 }
             }
+            sp.Close();
         }
 
         private VEDataTypes.iDataLayerWrapper Access
@@ -172,7 +173,7 @@ namespace Talmemex.Devices.Readers.BarcodeScanner
         }
         System.Text.StringBuilder totalread = new System.Text.StringBuilder();
         /// <summary>
-        /// Only clears the flag; the worker sees it on its next pass.
+        /// Only clears the flag; the worker sees it on its next pass and closes the port.
         /// </summary>
         public void Stop()
         {

@@ -106,7 +106,7 @@ namespace Talmemex.FinancialManagement
             } 
             catch (Exception) 
             { 
-            
+                return false;
             }
             return true;
         }
@@ -141,9 +141,12 @@ namespace Talmemex.FinancialManagement
                 // sets unit to hold in escrow, or accepted after input
                 validator.AutoStack = !escrowEnabled;
             }
-            catch (Exception) 
+            catch (Exception ex) 
             { 
-            
+                if (ReadError != null)
+                {
+                    ReadError(this, new BillValidatorErrorEventArgs(ex.Message));
+                }
             }
         }
 

@@ -123,13 +123,12 @@ namespace Talmemex.FinancialManagement
                     validator.OnError += Validator_OnError;
                     validator.OnStateChanged += Validator_OnStateChanged;
 
-                    // A failure to connect is swallowed; validator may then be left without a live
-                    // link.
+                    // A failure to connect is reported through ReadError.
                     validator.Connect();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    this.onReaderError(new BillValidatorErrorEventArgs(ex.Message));
                 }
             }
             finally
@@ -276,7 +275,7 @@ namespace Talmemex.FinancialManagement
 
         public bool RejectBill()
         {
-            validator.Reject();
+            validator?.Reject();
             EscrowValue = 0;
             Thread.Sleep(500);
             billInEscrow = false;

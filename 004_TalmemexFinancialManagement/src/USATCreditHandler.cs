@@ -403,7 +403,7 @@ namespace Talmemex.FinancialManagement
         }
         bool done = (response.@return.returnCode == (int)FinancialResult.RES_SUCCESS);
 
-        accessLayer.Log.Log(LoggingLevel.INFORMATION, LoggingType.CREDITCARD, EventLevel.MESSAGE, String.Format("Response from USAT", String.Format("Response: {0} : {1} - Balance: {2} amount: {3}",
+        accessLayer.Log.Log(LoggingLevel.INFORMATION, LoggingType.CREDITCARD, EventLevel.MESSAGE, String.Format("Response from USAT: {0} ID: {1}", String.Format("Response: {0} : {1} - Balance: {2} amount: {3}",
         response.@return.returnCode, response.@return.returnMessage, card.Balance, amount), swipeTransactionID), string.Empty, this);
       // Terminal errors are also cancelled, but the result is still reported below.
       if (response.@return.returnCode == (int)FinancialResult.RES_TERMINAL_ERROR)
@@ -702,7 +702,8 @@ namespace Talmemex.FinancialManagement
       }
       catch (Exception e)
       {
-
+        accessLayer.Log.Log(LoggingLevel.NORMAL, LoggingType.CREDITCARD, EventLevel.EXCEPTION, "Error Processing AddCredit", string.Empty, this, e);
+        onRefillCompleted(new FinancialTransactionEventArgs(swipeTransactionID, Amount, FinancialResult.RES_FAILED, null, TransactionType.Credit,CardType.INVALID));
       }
     }
     public FinancialResult AddCreditCash(int cash, SalesTransaction items, bool firstTry=true)
@@ -883,12 +884,13 @@ namespace Talmemex.FinancialManagement
 
       // Settlement runs on a background thread, so the caller gets true as soon as the request is
       // started, not when the sale succeeds. Outcomes arrive through SaleCompleted or the retry
-      // queue.
+      // queue. The card is taken now, since a Mode change clears CachedCard1.
+      CardSwipeData card = this.CachedCard1;
       new Thread(delegate()
       {
         // additionalCharges is in dollars and is converted to cents before being added to the item
         // total.
-        this.AttemptPayment(amount+(VEDataTypes.CurrencyUtilities.DollarsToCents(additionalCharges)), CachedCard1.CardData, CachedCard1.UnencryptedDataLen, CachedCard1.KeySerialNumber, items);
+        this.AttemptPayment(amount+(VEDataTypes.CurrencyUtilities.DollarsToCents(additionalCharges)), card.CardData, card.UnencryptedDataLen, card.KeySerialNumber, items);
       }) { IsBackground = true }.Start();
       return true;
     }

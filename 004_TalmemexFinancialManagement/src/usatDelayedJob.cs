@@ -24,6 +24,8 @@ namespace Talmemex.FinancialManagement
         }
         // properties
         private bool Persist { get; set; }  // retry once a day instead of every Interval seconds
+        private int MaxRetry { get; set; }  // 0 retries until the handler reports success
+        private int Retries { get; set; }
         public usatDelayedJob(Req req, Res res,
                 Func<Req, Res> func,
                 Func<Res, bool> handler,
@@ -35,6 +37,7 @@ namespace Talmemex.FinancialManagement
             resultHandler = handler;
             Interval = interval;
             Persist = persist;
+            MaxRetry = maxRetry;
 
             // First attempt waits: persistent jobs start at next midnight, others after Interval
             // seconds, e.g. 30 gives now plus 30s.
@@ -63,7 +66,8 @@ namespace Talmemex.FinancialManagement
             {
             }
 
-            JobFinished = false;
+            // A job with a retry limit is given up, as finished, once it has failed that often.
+            JobFinished = MaxRetry > 0 && ++Retries >= MaxRetry;
             // Reschedules after failure; persistent jobs always move to the next midnight
             // regardless of Interval.
             AllowNextTry = Persist ? DateTime.Now.Date.AddDays(1) : DateTime.Now.AddSeconds(Interval);

@@ -62,17 +62,31 @@ namespace TemperatureSensorBoard
                 com = new SerialPort(port, 9600, Parity.None, 8, StopBits.One);
                 com.Open();
             }
-            catch { return; }
+            catch (Exception ex)
+            {
+                Access.Log.Log(LoggingLevel.NORMAL, LoggingType.GENERAL, EventLevel.EXCEPTION, "Sensor board port failed", port, null, ex);
+                return;
+            }
             byte[] req = { (byte)'A' };
             byte[] reply = new byte[100];
 
             com.ReadTimeout = 1000;
             while (true)
             {
-                com.Write(req, 0, req.Length);
+                try
+                {
+                    com.Write(req, 0, req.Length);
+                }
+                catch (Exception ex)
+                {
+                    // The board is gone (e.g. unplugged): the port is released and polling ends.
+                    com.Close();
+                    Access.Log.Log(LoggingLevel.NORMAL, LoggingType.GENERAL, EventLevel.EXCEPTION, "Sensor board port failed", port, null, ex);
+                    return;
+                }
 
                 DateTime startread = DateTime.Now;
-                com.ReadTimeout = 1000*10*60;
+                com.ReadTimeout = 1000;
                 int r = 0;
                 // Collects at least 14 bytes (leading byte, five 2-byte readings, door byte and
                 // the rest of the frame) within 2 seconds; a read timeout is swallowed and the

@@ -41,8 +41,9 @@ namespace VEDataTypes
                 {
                     if (item.AllowNextTry <= DateTime.Now)
                     {
-                        // A job that throws here ends the worker thread, and no later jobs run.
-                        item.DoTask();
+                        // A job that throws is retried in its turn like an unfinished one.
+                        try { item.DoTask(); }
+                        catch (Exception) { }
                         // Unfinished or not-yet-due jobs are put back at the end of the queue, so
                         // each job is retried in turn.
                         if (!item.JobFinished)
