@@ -61,7 +61,7 @@ namespace VEDataTypes
         /// Recomputed on every read, e.g. a Price of 1.25 gives 125.
         /// </summary>
         public int PriceInCents { get { return CurrencyUtilities.DollarsToCents(Price); } }
-        public int PriceWithTaxInCents { get { return CurrencyUtilities.DollarsToCents(PriceWithTax); ; } }
+        public int PriceWithTaxInCents { get { return CurrencyUtilities.DollarsToCents(PriceWithTax); } }
         public double PriceWithTax { get; set; }
         public PlanogramProduct(T prod)
         {

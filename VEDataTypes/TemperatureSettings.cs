@@ -2,10 +2,10 @@ namespace VEDataTypes
 {
     public class TemperatureSettings
     {
+        public const int SensorCount = 5;
         /// <summary>
         /// An invalid sensor reading is reported as 65535, the largest unsigned 16-bit value.
         /// </summary>
-        public const int SensorCount = 5;
         public const int InvalidSensor = 65535;
 
         /// <summary>
