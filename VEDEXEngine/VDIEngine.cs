@@ -358,16 +358,14 @@ namespace VEDEXEngine
             XmlElement tag = doc.CreateElement("DEXList");
 
             XmlAttribute attr = doc.CreateAttribute("RecordsCount");
-            string rParam = "";
             // This RecordsCount counts devices, meaning one DexTransmission per collection, not
             // DEX records. A null array throws here.
             attr.Value = Convert.ToString(data.Length);
             tag.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("DEXEncoding");
-            // DEXEncoding is fixed at "2", which is the numeric position of UTF8 in
-            // enumDEXENCODING.
-            attr.Value = "2";
+            // DEXEncoding is fixed at UTF8, written as its numeric position, "2".
+            attr.Value = Convert.ToString((int)enumDEXENCODING.UTF8);
             tag.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("DEXCompressionType");
@@ -376,7 +374,7 @@ namespace VEDEXEngine
             tag.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("DEXCompressionParam");
-            attr.Value = rParam;
+            attr.Value = "";
             tag.Attributes.Append(attr);
 
             foreach(vdiDEXCollection col in data)
