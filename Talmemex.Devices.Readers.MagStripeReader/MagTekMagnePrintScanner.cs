@@ -76,9 +76,7 @@ namespace Talmemex.Devices.Readers.MagStripeReader
         void Reader_OnDataReceived(object sender, IMTCardData cardData)
         {
 
-            // Despite the variable name, this takes the track 2 value from getTrack2, not the
-            // masked one.
-            string maskedData = cardData.getTrack2().ToUpper();
+            string track2 = cardData.getTrack2().ToUpper();
 
             string ksn = cardData.getKSN().ToUpper();
 
@@ -94,7 +92,7 @@ namespace Talmemex.Devices.Readers.MagStripeReader
             long transactionID = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
 
             MagStripeReaderEventArgs ea = new MagStripeReaderEventArgs(
-                maskedData,
+                track2,
                 ksn,
                 trackLen,
                 transactionID,
