@@ -17,16 +17,16 @@ namespace TemperatureSensorBoard
         private int[] tempOffset = new int[1];
 
         //Temperature Short Term Violation Variables
-        DateTime[] warnViolationStart = new DateTime[5];
-        DateTime[] shutdownViolationStart = new DateTime[5];
-        bool[] warnViolation = new bool[5];
-        bool[] shutdownViolation = new bool[5];
+        DateTime[] warnViolationStart = new DateTime[TemperatureSettings.SensorCount];
+        DateTime[] shutdownViolationStart = new DateTime[TemperatureSettings.SensorCount];
+        bool[] warnViolation = new bool[TemperatureSettings.SensorCount];
+        bool[] shutdownViolation = new bool[TemperatureSettings.SensorCount];
         private int DURATION = 60;
         //End Temperature Short Term Violation Variables
 
         private const byte STX = 0x02;
         private const byte ETX = 0x03;
-        private int[] temperatures = new int[5];
+        private int[] temperatures = new int[TemperatureSettings.SensorCount];
 
         public DoorState DoorStatus
         {
@@ -42,7 +42,7 @@ namespace TemperatureSensorBoard
             this.Access = access;
             this.Settings = settings;
             DoorStatus = DoorState.Unknown;
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < TemperatureSettings.SensorCount; i++)
                 shutdownViolation[i]=warnViolation[i]= false;
             Thread thrd = new Thread(worker);
             thrd.IsBackground = true;
@@ -54,8 +54,8 @@ namespace TemperatureSensorBoard
             string port = Access.getSensorBoardPort();
             // 0xFFFF is the same value the board sends for a failed sensor, so Temperatures
             // reports every sensor as unread until the first full reply.
-            for (int i = 0; i < 5; i++)
-                temperatures[i] = 0xffff;
+            for (int i = 0; i < TemperatureSettings.SensorCount; i++)
+                temperatures[i] = TemperatureSettings.InvalidSensor;
             SerialPort com = null;
             try
             {
@@ -118,7 +118,7 @@ namespace TemperatureSensorBoard
                         // 0xFFFF marks a failed sensor and is stored without the offset, so
                         // readers can still recognise it; it also exceeds any normal limit unless
                         // control is disabled.
-                        if (t == 0xFFFF)
+                        if (t == TemperatureSettings.InvalidSensor)
                         {
                             temperatures[j / 2] = t; //problem with reading this sensor
                         }
@@ -202,12 +202,12 @@ namespace TemperatureSensorBoard
                         // has now opened.
                         if (doorstatus != 0)
                         {
-                            ((iDEXDataAccess)Access).AddDEXEvent("DOOR_OPEN", string.Empty, System.DateTime.Now, 0);
+                            Access.AddDEXEvent(DEXEventTypes.DEX_DOOR_OPEN, string.Empty, System.DateTime.Now, 0);
                             onDoorOpen();
                         }
                         else
                         {
-                            ((iDEXDataAccess)Access).AddDEXEvent("DOOR_CLOSE", string.Empty, System.DateTime.Now, 0);
+                            Access.AddDEXEvent(DEXEventTypes.DEX_DOOR_CLOSE, string.Empty, System.DateTime.Now, 0);
                             onDoorClose();
                         }
                     }
@@ -268,29 +268,29 @@ namespace TemperatureSensorBoard
         {
             // Copying the delegate first keeps a handler removed by another thread from causing a
             // null call between the check and the invoke.
-            var logger = DoorClose;
-            if (logger != null)
-                logger(this, EventArgs.Empty);
+            var handler = DoorClose;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
         }
 
         void onDoorOpen()
         {
-            var logger = DoorOpen;
-            if (logger != null)
-                logger(this, EventArgs.Empty);
+            var handler = DoorOpen;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
         }
 
         private void OnTemperatureWarning(TemperatureEventArgs e)
         {
-            var logger = TemperatureWarning;
-            if (logger != null)
-                logger(this, e);
+            var handler = TemperatureWarning;
+            if (handler != null)
+                handler(this, e);
         }
         private void OnTemperatureViolation(TemperatureEventArgs e)
         {
-            var logger = TemperatureViolation;
-            if (logger != null)
-                logger(this, e);
+            var handler = TemperatureViolation;
+            if (handler != null)
+                handler(this, e);
         }
     }
 
