@@ -238,7 +238,7 @@ namespace Tests
 
             var sale = db.GetAllSales().Single(s => s.TransactionID == 3);
             sale.Selection = "B5";
-            db.UpdateOption(sale);
+            db.UpdateSale(sale);
             Assert.Equal("B5", db.GetAllSales().Single(s => s.TransactionID == 3).Selection);
         }
 

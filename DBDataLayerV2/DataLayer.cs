@@ -639,21 +639,21 @@ namespace DBDataLayerV2
             Temp = null;
         }
 
-        public VirtualMachine(int ID, string name, string telemterID, string assetID, Temperature temp)
+        public VirtualMachine(int ID, string name, string telemeterID, string assetID, Temperature temp)
         {
             this.VirtualMachineID = ID;
             this.Name = name;
-            this.TelemeterID = telemterID;
+            this.TelemeterID = telemeterID;
             this.AssetID = assetID;
             this.Products = null;
             this.Temp = temp;
         }
 
-        public VirtualMachine(int ID, string name, string telemterID, string assetID, Product[] products, Temperature temp)
+        public VirtualMachine(int ID, string name, string telemeterID, string assetID, Product[] products, Temperature temp)
         {
             this.VirtualMachineID = ID;
             this.Name = name;
-            this.TelemeterID = telemterID;
+            this.TelemeterID = telemeterID;
             this.AssetID = assetID;
             this.Products = products;
             this.Temp = temp;

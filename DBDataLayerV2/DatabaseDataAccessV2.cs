@@ -381,11 +381,11 @@ namespace DBDataLayerV2
                               select new
                               {
                                   vm,
-                                  tmp = db.tblTemperatura.Where(t1 => t1.VirtualMachineID == vm.VirtualMachineID).FirstOrDefault(),
+                                  tmp = db.tblTemperatura.Where(t => t.VirtualMachineID == vm.VirtualMachineID).FirstOrDefault(),
                                   pr = from p in db.tblProducts.Where(x => vm.VirtualMachineID == x.VM.VirtualMachineID)
                                        select new
                                        {
-                                           pr1 = p,
+                                           pr = p,
                                            bc = db.tblProductBarcodes.Where(b => b.ProductID == p.ProductID),
                                            pc = db.tblProductCategories.Where(c => c.ProductID == p.ProductID)
                                        }
@@ -424,12 +424,12 @@ namespace DBDataLayerV2
                             categoryList.Clear();
 
                             var newProduct = new Product();
-                            newProduct.ProductID = pro.pr1.ProductID;
-                            newProduct.Name = pro.pr1.Name;
-                            newProduct.Selection = pro.pr1.Selection;
-                            newProduct.Price = pro.pr1.Price;
-                            newProduct.Tax = pro.pr1.Tax;
-                            newProduct.PriceWithTax = pro.pr1.PriceWithTax;
+                            newProduct.ProductID = pro.pr.ProductID;
+                            newProduct.Name = pro.pr.Name;
+                            newProduct.Selection = pro.pr.Selection;
+                            newProduct.Price = pro.pr.Price;
+                            newProduct.Tax = pro.pr.Tax;
+                            newProduct.PriceWithTax = pro.pr.PriceWithTax;
                             newProduct.VirtualMachineID = vm.VirtualMachineID;
 
                             foreach (var bcd in pro.bc)
@@ -2640,12 +2640,12 @@ namespace DBDataLayerV2
 
         /// <summary>
         /// Returns one page of logs plus the total row count. start is how many rows to skip and
-        /// end is the page size, not an end index. For example, (20, 10) returns rows 21 to 30. The
+        /// pageSize how many rows the page holds. For example, (20, 10) returns rows 21 to 30. The
         /// page always holds at least one Log; when no rows match, it holds a single empty
         /// placeholder.
         /// </summary>
         public LogList GetAllLogs
-        (int start, int end, bool logLevel, bool logType, bool eventLevel, bool timestamp, bool Ascending = false)
+        (int start, int pageSize, bool logLevel, bool logType, bool eventLevel, bool timestamp, bool Ascending = false)
         {
             var logs = new List<Log>();
             int totalLogs = 0;
@@ -2705,11 +2705,11 @@ namespace DBDataLayerV2
                     }
 
                     ///<summary>
-                    ///These lines cap the last from start to start + end.
+                    ///These lines cap the list from start to start + pageSize.
                     ///To use the caps, request lists in chunks. For example, (0,10) gets the first 10 logs
                     ///then (10,10) gets the second 10, then (20.10) gets the third 10...
                     ///<summary> 
-                    allLogs = allLogs.Skip(start).Take(end);
+                    allLogs = allLogs.Skip(start).Take(pageSize);
                     foreach (var rec in allLogs)
                     {
                         Log log = new Log(rec.RecordID, rec.LogLevel, rec.LogType, rec.EventLevel, rec.Timestamp, rec.Message, rec.Note, rec.Metadata, rec.ExceptionData);
@@ -3006,7 +3006,7 @@ namespace DBDataLayerV2
                 {
                     var rec = new tblSales_Sale();
                     rec.ProductID = Convert.ToString(productID);
-                    rec.VirtualMachineID = Convert.ToString(VMID);
+                    rec.VirtualMachineID = VMID;
                     rec.AmountPaid = amtPaid;
                     rec.TaxApplied = taxApplied;
                     rec.TimeOfSale = timeOfSale;
@@ -3028,7 +3028,7 @@ namespace DBDataLayerV2
         /// Updates an existing sale in the sales table, identified by saleID
         /// </summary>
         /// <param name="sale"></param>
-        public void UpdateOption(Sale sale)
+        public void UpdateSale(Sale sale)
         {
             try
             {
@@ -3037,8 +3037,8 @@ namespace DBDataLayerV2
                     var rec = db.tblSales.Where(x => x.RecordID == sale.RecordID).FirstOrDefault();
                     if (rec != null)
                     {
-                        rec.ProductID = Convert.ToString(sale.ProductID);
-                        rec.VirtualMachineID = Convert.ToString(sale.VirtualMachineID);
+                        rec.ProductID = sale.ProductID;
+                        rec.VirtualMachineID = sale.VirtualMachineID;
                         rec.AmountPaid = sale.AmountPaid;
                         rec.TaxApplied = sale.TaxApplied;
                         rec.TimeOfSale = sale.TimeOfSale;
@@ -3248,7 +3248,7 @@ namespace DBDataLayerV2
         /// Updates an existing dex event in the dex events table
         /// </summary>
         /// <param name="dexEvent"></param>
-        public void UpdateOption(DexEvent dexEvent)
+        public void UpdateDexEvent(DexEvent dexEvent)
         {
             // The event is found by DexEventID, and all four of its other fields are overwritten.
             try
