@@ -27,7 +27,7 @@ namespace Talmemex.FinancialManagement
     iMagstripeReader reader;
     string devSerial;
 
-    private CardSwipeData CachedCard1;
+    private CardSwipeData CachedCard;
     private VEJobList jobQueue;
 
     private OperationMode _mode; //Tells what the class is trying to accomplish at the time.
@@ -61,7 +61,7 @@ namespace Talmemex.FinancialManagement
 
                 // if the handler is moving off credit mode to reset credit session and timer.
                 if (!transactionResolved) { cancelTransaction(swipeTransactionID); }
-                CachedCard1 = null;
+                CachedCard = null;
                 MoreCard = null;
                 _mode = value;
                 transactionResolved = true; // Not currently handling an open transaction.
@@ -138,7 +138,7 @@ namespace Talmemex.FinancialManagement
         // The certificate is read from the stored string as UTF-8 bytes. An empty string means no
         // client certificate is set.
         if(cred.Certificate.Length >0)
-            client.ClientCredentials.ClientCertificate.Certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(Encoding.UTF8.GetBytes(cred.Certificate));
+            client.ClientCredentials.ClientCertificate.Certificate = new X509Certificate2(Encoding.UTF8.GetBytes(cred.Certificate));
         
             try{
             // A failed credential refresh is only logged, so start-up carries on with the stored
@@ -191,19 +191,19 @@ namespace Talmemex.FinancialManagement
         // Maps a bill denomination to a DEX event name. Any other amount passes an empty name.
         string evt="";
         if (e.Amount == 1)
-          evt = "DEX_BILL_ADDED_1";
+          evt = DEXEventTypes.DEX_BILL_ADDED_1;
 
         if(e.Amount == 5)
-          evt = "DEX_BILL_ADDED_5";
+          evt = DEXEventTypes.DEX_BILL_ADDED_5;
 
         if (e.Amount == 10)
-          evt = "DEX_BILL_ADDED_10";
+          evt = DEXEventTypes.DEX_BILL_ADDED_10;
 
         if (e.Amount == 20)
-          evt = "DEX_BILL_ADDED_20";
+          evt = DEXEventTypes.DEX_BILL_ADDED_20;
 
         if (e.Amount == 50)
-          evt = "DEX_BILL_ADDED_50";
+          evt = DEXEventTypes.DEX_BILL_ADDED_50;
 
         accessLayer.AddDEXEvent(evt,string.Empty,DateTime.Now,0);
     }
@@ -272,18 +272,18 @@ namespace Talmemex.FinancialManagement
 
       else if (Mode == OperationMode.AUTHORIZE)
       {
-        if (this.CachedCard1 != null)
+        if (this.CachedCard != null)
         {
           onUnexpectedCardScanned(args);
         }
         else
         {
           swipeTransactionID = genTransactionID();
-          CachedCard1 = e.Data;
+          CachedCard = e.Data;
 
           onExpectedCardScanned(args);
           // The hold covers the sale amount plus the fee. The same swipe data is kept in
-          // CachedCard1 so that the later settlement can be charged.
+          // CachedCard so that the later settlement can be charged.
           AuthorizeCredit(AuthAmount + AuthFee , e.Data.CardData, e.Data.UnencryptedDataLen, e.Data.KeySerialNumber,info);
 
         }
@@ -298,12 +298,12 @@ namespace Talmemex.FinancialManagement
 
         swipeTransactionID = genTransactionID();
         onExpectedCardScanned(args);
-        this.CachedCard1 = e.Data;
+        this.CachedCard = e.Data;
       }
       else if (Mode == OperationMode.REPLENISH)
       {
         // A loyalty card only fills the MoreCard slot, and only the first one counts. Any other
-        // card type fills CachedCard1 as the paying card.
+        // card type fills CachedCard as the paying card.
         if (args.Type == CardType.MORE)
         {
 
@@ -315,9 +315,9 @@ namespace Talmemex.FinancialManagement
 
           }
         }
-        else if (CachedCard1 == null)
+        else if (CachedCard == null)
         {
-          CachedCard1 = e.Data;
+          CachedCard = e.Data;
           swipeTransactionID = genTransactionID();
           onExpectedCardScanned(args);
         }
@@ -329,7 +329,7 @@ namespace Talmemex.FinancialManagement
 
         // A credit refill needs two swipes, a loyalty card and a paying card, in either order.
         // ReplenishReady fires only once both are held.
-        if (CachedCard1 != null && MoreCard != null)
+        if (CachedCard != null && MoreCard != null)
           onReplenishReady(new ReplenishReadyEventArgs(ReplenishType.CREDIT));
       }else if(Mode == OperationMode.REPLENISH_CASH){
         if (MoreCard == null)
@@ -360,21 +360,17 @@ namespace Talmemex.FinancialManagement
     private bool AuthorizeCredit(int amount, string t2Data, int decryptedLen, string ksn,CardInfo card, bool firstTry=true)
     {
 
-      string t2 = t2Data;
-      string ksnt = ksn;
-      int decrytedlen = decryptedLen;
-
       // A loyalty card whose known balance cannot cover the amount is refused locally, so no
       // network request is made.
       if (card.Type == CardType.MORE && card.Balance < amount)
       {
           accessLayer.Log.Log(LoggingLevel.INFORMATION, LoggingType.CREDITCARD, EventLevel.MESSAGE, "Rejecting loyalty card due to insufficient funds, not contacting usat", string.Format("Balance: {0} Amount: {1}", card.Balance, amount), this);
-          onCardAuthorizationCompleteCompleted(new FinancialTransactionEventArgs(swipeTransactionID, amount, FinancialResult.RES_SKIPPED_INSUFFICIENT_FUNDS, null, TransactionType.Cash, CardType.MORE));
+          onCardAuthorizationComplete(new FinancialTransactionEventArgs(swipeTransactionID, amount, FinancialResult.RES_SKIPPED_INSUFFICIENT_FUNDS, null, TransactionType.Cash, CardType.MORE));
         return false;
       }
       //Perform Auth Request
       authEncryptedRequest request = new authEncryptedRequest(username, password, devSerial, swipeTransactionID
-          , amount, reader.ReaderType, decrytedlen, t2, ksnt, "S", "");
+          , amount, reader.ReaderType, decryptedLen, t2Data, ksn, ENTRY_TYPE, "");
       
         authEncryptedResponse response;
         try
@@ -421,7 +417,7 @@ namespace Talmemex.FinancialManagement
       else
           type = CardType.CREDIT_DEBIT;
 
-      onCardAuthorizationCompleteCompleted(new FinancialTransactionEventArgs(swipeTransactionID, amount, (FinancialResult)response.@return.returnCode, null, TransactionType.Credit,type));
+      onCardAuthorizationComplete(new FinancialTransactionEventArgs(swipeTransactionID, amount, (FinancialResult)response.@return.returnCode, null, TransactionType.Credit,type));
       return done;
     }
     private batchResponse cancelTransaction(long transID)
@@ -431,9 +427,9 @@ namespace Talmemex.FinancialManagement
       try
       {
           accessLayer.Log.Log(LoggingLevel.INFORMATION, LoggingType.CREDITCARD, EventLevel.MESSAGE, "Cancelling Transaction", String.Empty, this);
-          request = new batchRequest(username, password, devSerial, transID, 0, "C", "", "");
+          request = new batchRequest(username, password, devSerial, transID, 0, TRAN_RESULT_CANCELLED, "", "");
           response = ePortConnect.batch(request);
-        if (response.@return.returnCode == 1)
+        if (response.@return.returnCode == (int)FinancialResult.RES_OK)
         {
           return response;
         }
@@ -443,7 +439,7 @@ namespace Talmemex.FinancialManagement
         
       }
 
-      // A cancel that threw or did not return code 1 is queued to retry every RETRY_INTERVAL
+      // A cancel that threw or did not return RES_OK is queued to retry every RETRY_INTERVAL
       // seconds. The request may still be null here if building it threw.
       usatDelayedJob<batchRequest, batchResponse> cancelTransactionJob = new usatDelayedJob<batchRequest, batchResponse>(request, response, ePortConnect.batch, handleBatchResponse, RETRY_INTERVAL, false, 1);
 
@@ -461,7 +457,7 @@ namespace Talmemex.FinancialManagement
 
     public void ClearCardData()
     {
-      this.CachedCard1 = null;
+      this.CachedCard = null;
       this.MoreCard = null;
     }
     public void updatePassword()
@@ -523,9 +519,9 @@ namespace Talmemex.FinancialManagement
         string file = string.Format("DEX-{0}{1}-{2}-{3}-SCHEDULED{4}{5}",
                devSerial, suffix, time, datestamp, Environment.NewLine, dex);
 
-        byte[] bytes = ASCIIEncoding.UTF8.GetBytes(file);
+        byte[] bytes = Encoding.UTF8.GetBytes(file);
         uploadFileRequest request = new uploadFileRequest(username, password, devSerial, genDEXFilename(machID), 0, bytes.Length, bytes, String.Empty);
-        return ePortConnect.uploadFile(request).@return.returnCode == 1;
+        return ePortConnect.uploadFile(request).@return.returnCode == (int)FinancialResult.RES_OK;
       }
       catch
       {
@@ -559,8 +555,8 @@ namespace Talmemex.FinancialManagement
             int returnCode = response.@return.returnCode;
             accessLayer.Log.Log(LoggingLevel.INFORMATION, LoggingType.CREDITCARD, EventLevel.MESSAGE, String.Format("Purchasing products for {0} ID: {1}", amount, list.TransactionID),
                     String.Format("USAT Result: {0} : {1}", response.@return.returnCode, response.@return.returnMessage), this);
-            // Either the RES_SUCCESS code or a raw code of 1 counts as a settled sale.
-            if (returnCode == (int)FinancialResult.RES_SUCCESS || returnCode == 1)
+            // Either the RES_SUCCESS code or RES_OK counts as a settled sale.
+            if (returnCode == (int)FinancialResult.RES_SUCCESS || returnCode == (int)FinancialResult.RES_OK)
             {
                 transactionResolved = true;
                 onSaleCompleted(new FinancialTransactionEventArgs(list.TransactionID, amount, (FinancialResult)returnCode, list, TransactionType.Credit,CardType.INVALID));
@@ -593,22 +589,21 @@ namespace Talmemex.FinancialManagement
     }
     private CardInfo getConsumerInfo(CardSwipeData data)
     {
-      string none = string.Empty;
       if (data == null)
       {
         // A null swipe gives a placeholder CardInfo and raises BAD_CARD_DATA. Callers still
         // receive an object, never null.
-        CardInfo ret = new CardInfo((long)0, (long)0, "Invalid", "Card", 0, "Invalid", "Invalid");
+        CardInfo ret = new CardInfo(0, 0, "Invalid", "Card", 0, "Invalid", "Invalid");
         onPaymentProcessingError(new PaymentProccessingErrorEventArgs(Talmemex.FinancialManagement.PaymentProcessingError.BAD_CARD_DATA));
         return ret;
       }
 
 
-      string cardTag, dashCardTag, zCount;
-      zCount = dashCardTag = cardTag = none;
+      string lastName, firstName, email;
+      email = firstName = lastName = string.Empty;
       int pos;
       onPaymentNetworkRequestStarted(new EventArgs());
-      getCardInfoEncryptedRequest request = new getCardInfoEncryptedRequest(username, password, devSerial, this.reader.ReaderType, data.UnencryptedDataLen, data.CardData, data.KeySerialNumber, "S","");
+      getCardInfoEncryptedRequest request = new getCardInfoEncryptedRequest(username, password, devSerial, this.reader.ReaderType, data.UnencryptedDataLen, data.CardData, data.KeySerialNumber, ENTRY_TYPE,"");
       getCardInfoEncryptedResponse response;
       try
       {
@@ -623,11 +618,11 @@ namespace Talmemex.FinancialManagement
           onPaymentProcessingError(new PaymentProccessingErrorEventArgs(Talmemex.FinancialManagement.PaymentProcessingError.NETWORK_FAILURE));
         else
           onPaymentProcessingError(new PaymentProccessingErrorEventArgs(Talmemex.FinancialManagement.PaymentProcessingError.REMOTE_EXCEPTION));
-          return new CardInfo((long)0, 0,string.Empty,string.Empty, 0, "Invalid", string.Empty);
+          return new CardInfo(0, 0,string.Empty,string.Empty, 0, "Invalid", string.Empty);
       }
       // Attributes come back one "key=value" pair per line. Lines starting with 'f', "em" or 'l'
-      // fill the card tag fields. Values that are missing or empty leave the field as an empty
-      // string.
+      // fill the first name, e-mail and last name. Values that are missing or empty leave the
+      // field as an empty string.
       string[] splitData = response.@return.attributes.Split(new char[] { '\r','\n'}, StringSplitOptions.RemoveEmptyEntries);
       foreach (string s in splitData)
       {
@@ -637,7 +632,7 @@ namespace Talmemex.FinancialManagement
           {
             if(pos+1>=s.Length)
               continue;
-            dashCardTag = s.Substring(pos+1);
+            firstName = s.Substring(pos+1);
             continue;
           }
         }
@@ -648,7 +643,7 @@ namespace Talmemex.FinancialManagement
           {
             if(pos+1>=s.Length)
               continue;
-            zCount = s.Substring(pos + 1);
+            email = s.Substring(pos + 1);
             continue;
           }
         }
@@ -660,13 +655,13 @@ namespace Talmemex.FinancialManagement
           {
             if(pos+1>=s.Length)
               continue;
-            cardTag = s.Substring(pos + 1);
+            lastName = s.Substring(pos + 1);
           }
         }
 
       }
       // The server's consumer ID, card ID, balance and card type are passed through as they are.
-      return new CardInfo(response.@return.consumerId, response.@return.cardId, dashCardTag,cardTag,response.@return.balanceAmount,zCount, response.@return.cardType);
+      return new CardInfo(response.@return.consumerId, response.@return.cardId, firstName,lastName,response.@return.balanceAmount,email, response.@return.cardType);
     }
 
     public void setMoreCard(moreCard card)
@@ -676,7 +671,7 @@ namespace Talmemex.FinancialManagement
     public void AddCredit(int Amount, bool firstTry=true)
     {
       // Both the paying card and the loyalty card must be present, otherwise nothing is sent.
-      if (CachedCard1 == null || MoreCard == null)
+      if (CachedCard == null || MoreCard == null)
         return;
 
       // Retries keep the ID set by fixTransID. Only the first attempt generates a new one.
@@ -684,21 +679,21 @@ namespace Talmemex.FinancialManagement
          swipeTransactionID = genTransactionID();
       try
       {
-        replenishEncryptedRequest repleninishRequest = new replenishEncryptedRequest(username, password, devSerial, swipeTransactionID, Amount, reader.ReaderType, CachedCard1.UnencryptedDataLen, CachedCard1.CardData, CachedCard1.KeySerialNumber, "S", MoreCard.CardID, MoreCard.ConsumerID, "");
-        replenishEncryptedResponse repleninishResponse = ePortConnect.replenishEncrypted(repleninishRequest);
+        replenishEncryptedRequest replenishRequest = new replenishEncryptedRequest(username, password, devSerial, swipeTransactionID, Amount, reader.ReaderType, CachedCard.UnencryptedDataLen, CachedCard.CardData, CachedCard.KeySerialNumber, ENTRY_TYPE, MoreCard.CardID, MoreCard.ConsumerID, "");
+        replenishEncryptedResponse replenishResponse = ePortConnect.replenishEncrypted(replenishRequest);
 
         accessLayer.Log.Log(LoggingLevel.INFORMATION, LoggingType.CREDITCARD, EventLevel.MESSAGE, string.Format("Adding Credit: {0} ID: {1}", Amount, swipeTransactionID), string.Empty, this);
      
          // Same one-time retry with a corrected ID as in AuthorizeCredit.
-         if (repleninishResponse.@return.returnMessage.Contains(" than the previous one ") && firstTry)
+         if (replenishResponse.@return.returnMessage.Contains(" than the previous one ") && firstTry)
          {
-                fixTransID(repleninishResponse.@return.returnMessage);
+                fixTransID(replenishResponse.@return.returnMessage);
                 AddCredit(Amount,false);
                 return;
          }
 
 
-        onRefillCompleted(new FinancialTransactionEventArgs(swipeTransactionID, Amount, (FinancialResult)repleninishResponse.@return.returnCode, null, TransactionType.Credit,CardType.INVALID));
+        onRefillCompleted(new FinancialTransactionEventArgs(swipeTransactionID, Amount, (FinancialResult)replenishResponse.@return.returnCode, null, TransactionType.Credit,CardType.INVALID));
       }
       catch (Exception e)
       {
@@ -760,12 +755,12 @@ namespace Talmemex.FinancialManagement
     {
       // Only the first set of card data is kept until it is cleared. Returns false if one is
       // already held.
-      if (CachedCard1 != null)
+      if (CachedCard != null)
       {
         return false;
       }
 
-      CachedCard1 = data;
+      CachedCard = data;
       return true;
     }
    
@@ -804,7 +799,7 @@ namespace Talmemex.FinancialManagement
         handler(this, e);
       }
     }
-    protected virtual void onCardAuthorizationCompleteCompleted(FinancialTransactionEventArgs e)
+    protected virtual void onCardAuthorizationComplete(FinancialTransactionEventArgs e)
     {
       EventHandler<FinancialTransactionEventArgs> handler = CardAuthorizationComplete;
       if (handler != null)
@@ -879,13 +874,13 @@ namespace Talmemex.FinancialManagement
       int amount = items.SalesTotalCents;
       accessLayer.Log.Log(LoggingLevel.VERBOSE, LoggingType.CREDITCARD, EventLevel.MESSAGE, "Finalize Payment invoked", String.Empty, items);
       // Nothing is charged without a cached swipe or when the item total is zero.
-      if (this.CachedCard1 == null || amount == 0)
+      if (this.CachedCard == null || amount == 0)
         return false;
 
       // Settlement runs on a background thread, so the caller gets true as soon as the request is
       // started, not when the sale succeeds. Outcomes arrive through SaleCompleted or the retry
-      // queue. The card is taken now, since a Mode change clears CachedCard1.
-      CardSwipeData card = this.CachedCard1;
+      // queue. The card is taken now, since a Mode change clears CachedCard.
+      CardSwipeData card = this.CachedCard;
       new Thread(delegate()
       {
         // additionalCharges is in dollars and is converted to cents before being added to the item

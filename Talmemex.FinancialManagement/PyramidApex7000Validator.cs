@@ -149,8 +149,8 @@ namespace Talmemex.FinancialManagement
 
         void Validator_OnError(object sender, ErrorArgs e)
         {
-            var handler = new BillValidatorErrorEventArgs(e.Error.ToString());
-            this.onReaderError(handler);
+            var args = new BillValidatorErrorEventArgs(e.Error.ToString());
+            this.onReaderError(args);
         }
 
         /// <summary>
