@@ -73,9 +73,6 @@ namespace DBLayerV2Utilities.Utilities
         //looking at the wmi management extension classes to find the right hardware component
         private string getDevicePort(HardwareSearchTerms terms )
         {
-            string searchlb = terms.MainSearch;
-            string searchsub = terms.SecondarySearch;
-            string searchnosub = terms.Exclusion;
             string retval = string.Empty;
             string retstring = "";
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_PnPEntity"))
@@ -94,11 +91,11 @@ namespace DBLayerV2Utilities.Utilities
 
                         // An empty MainSearch matches every device, since every string contains
                         // the empty string.
-                        if (cap.ToString().Contains(searchlb))
+                        if (cap.Contains(terms.MainSearch))
                         {
-                            if (searchnosub.Length == 0 || !did.ToString().Contains(searchnosub))
+                            if (terms.Exclusion.Length == 0 || !did.Contains(terms.Exclusion))
                             {
-                                if (searchsub.Length == 0 || did.ToString().Contains(searchsub))
+                                if (terms.SecondarySearch.Length == 0 || did.Contains(terms.SecondarySearch))
                                 {
                                     StringBuilder sb = new StringBuilder();
 
@@ -261,7 +258,7 @@ namespace DBLayerV2Utilities.Utilities
                 {
                     Dictionary<int, DBDataLayerV2.Product> products = new Dictionary<int, DBDataLayerV2.Product>();
                     
-                    VirtualMachine currentMachine =new VirtualMachine(0,kp.MachineName,kp.Telemeter_ID ,Convert.ToString( kp.MachineID), null);
+                    VirtualMachine currentMachine =new VirtualMachine(0,kp.MachineName,kp.Telemeter_ID ,kp.MachineID, null);
                     // This takes existing local settings only from a stored machine whose AssetID
                     // equals the remote MachineID. A new machine starts with LastDex set to now
                     // and no temperature settings.
@@ -420,7 +417,7 @@ namespace DBLayerV2Utilities.Utilities
         /// </summary>
         public void AddSaleData(long transID, int amount, SalesTransaction saleList, DatabaseDataAccessV2.ESalesType type)
         {
-            db.AddSale(0, "0", "Total", saleList.SalesTotalCents, saleList.SalesTaxCents, saleList.SaleTime, 3, transID);
+            db.AddSale(0, "0", "Total", saleList.SalesTotalCents, saleList.SalesTaxCents, saleList.SaleTime, (int)DatabaseDataAccessV2.ESalesType.eTotal, transID);
 
             foreach (SalesItem item in saleList.Products)
             {
@@ -482,18 +479,18 @@ namespace DBLayerV2Utilities.Utilities
                         where sale.TimeOfSale > since
                         select sale;
 
-            Dictionary<long, SalesRecords> types = new Dictionary<long, SalesRecords>();
+            Dictionary<long, SalesRecords> records = new Dictionary<long, SalesRecords>();
             SalesRecords temp;
 
             foreach(Sale s in sales){
-                if (types.ContainsKey(s.TransactionID))
+                if (records.ContainsKey(s.TransactionID))
                 {
-                    temp = types[s.TransactionID];
+                    temp = records[s.TransactionID];
                 }
                 else
                 {
                     temp = new SalesRecords();
-                    types.Add(s.TransactionID, temp);
+                    records.Add(s.TransactionID, temp);
                     // Each new transaction looks up the device ID again, so the option is read
                     // once per transaction.
                     temp.KioskID = getDeviceID();
@@ -536,7 +533,7 @@ namespace DBLayerV2Utilities.Utilities
             // Records the time of this export as the last remote accounting date, even when no
             // sales were found.
             db.UpdateOrAddOption("LastRemoteAccountingDate", DateTime.Now.ToString(), (int)DatabaseDataAccessV2.ESetupOptions.eLastRemoteDexDate);
-            return types.Values.ToList<SalesRecords>();
+            return records.Values.ToList<SalesRecords>();
         }
 
         public int getCashSalesValue(string machID, DateTime since)
@@ -699,7 +696,7 @@ namespace DBLayerV2Utilities.Utilities
         /// </summary>
         public TemperatureSettings[] getTemperatureSettings()
         {
-            TemperatureSettings[] allsettings = new TemperatureSettings[5];
+            TemperatureSettings[] allsettings = new TemperatureSettings[TemperatureSettings.SensorCount];
 
             string optVal = getDBOption((int)DatabaseDataAccessV2.ESetupOptions.eTempOffset);
 
@@ -722,7 +719,7 @@ namespace DBLayerV2Utilities.Utilities
                 {
                     // TempSensorID is one-based. An ID outside 1–5 throws IndexOutOfRange, and
                     // enabled rows without a sensor are skipped.
-                    TemperatureSettings settings = dbTemp.TempSensorID.HasValue ? allsettings[(int)dbTemp.TempSensorID.Value - 1]:null;
+                    TemperatureSettings settings = dbTemp.TempSensorID.HasValue ? allsettings[dbTemp.TempSensorID.Value - 1]:null;
 
                     if (settings == null)
                     {
