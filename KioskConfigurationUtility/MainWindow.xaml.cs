@@ -9,6 +9,7 @@ namespace KioskConfigurationUtility
     using System.Windows.Documents;
     using System.Windows.Threading;
     using VEDataTypes;
+    using ESetupOptions = DBDataLayerV2.DatabaseDataAccessV2.ESetupOptions;
 
   
     /// <summary>
@@ -266,8 +267,7 @@ namespace KioskConfigurationUtility
         /// </summary>
         private string getMac()
         {
-            String mac = NetworkInterface.GetAllNetworkInterfaces().Where(nic => nic.Name == "Ethernet").Select(nic => nic.GetPhysicalAddress().ToString()).FirstOrDefault();
-            return mac;
+            return NetworkInterface.GetAllNetworkInterfaces().Where(nic => nic.Name == "Ethernet").Select(nic => nic.GetPhysicalAddress().ToString()).FirstOrDefault();
         }
 
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -360,19 +360,19 @@ namespace KioskConfigurationUtility
                     Access.UpdateOrAddHardwareInfo(kh.Type, kh.Manufacturer, kh.ConnectionType, String.Empty, kh.Model, kh.DBSearchTerm, kh.SecondaryTerm, kh.DBExcludeTerm);
                 }
 
-                // Option 100 exists only while overridden. Removing it makes the next start fall
-                // back to the MAC address.
+                // The device ID option exists only while overridden. Removing it makes the next start
+                // fall back to the MAC address.
                 if (chkOverrideID.IsChecked == true)
                 {
-                    Access.AddOptionData(option: "DeviceID", value: txtKioskID.Text, optionID: 100);
+                    Access.AddOptionData(option: "DeviceID", value: txtKioskID.Text, optionID: (int)ESetupOptions.eDeviceID);
                 }
                 else
                 {
-                    Access.RemoveOption(100);
+                    Access.RemoveOption((int)ESetupOptions.eDeviceID);
                 }
 
                 Access.AddOptionData(option: "CloseOnHome", value: "False", optionID: 102);
-                Access.AddOptionData(option: "TempSensorOffset1", value: "100", optionID: 103);
+                Access.AddOptionData(option: "TempSensorOffset1", value: "100", optionID: (int)ESetupOptions.eTempOffset);
                 bool allowed;
                 // Option 104 is TRUE when either sales or DEX sending is enabled.
                 if (cmboRemoteDEX.SelectedIndex == 0 || cmboRemoteAcc.SelectedIndex == 0)

@@ -26,7 +26,7 @@ namespace KioskConfigurationUtility
         public HardwareInfoControl(KioskHardware hw)
         {
             InitializeComponent();
-            _comp = (VEDataTypes.iVEHardwareComponent)hw.DeviceLibrary;
+            _comp = hw.DeviceLibrary;
             _hw = hw;
             deviceName.Content = string.Format("Device Name: {0}", _hw.Name);
             dbSerial.Content = string.Format("API Serial: {0}", _comp.DeviceSerial);
@@ -34,11 +34,11 @@ namespace KioskConfigurationUtility
             // the technician types one.
             try
             {
-                var temp = _comp.PollDeviceForID();
-                hwSerial.Content = string.Format("Device Serial: {0}", temp);
+                var deviceID = _comp.PollDeviceForID();
+                hwSerial.Content = string.Format("Device Serial: {0}", deviceID);
                 // Builds prefix + polled ID + suffix. For example, prefix "K3MT" with ID "1234"
                 // gives "K3MT1234".
-                EnteredSerial.Text = string.Format("{0}{1}{2}", _hw.Prefix, temp, _hw.Suffix);
+                EnteredSerial.Text = string.Format("{0}{1}{2}", _hw.Prefix, deviceID, _hw.Suffix);
             }
             catch (Exception)
             {

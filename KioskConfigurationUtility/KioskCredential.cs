@@ -73,7 +73,6 @@ namespace KioskConfigurationUtility
             Model = model;
             Prefix = prefix;
             Suffix = suffix;
-            DBExcludeTerm = exclude;
           
 
             // LibType is kept only when the type implements iVEHardwareComponent. Null means no
