@@ -56,7 +56,7 @@ namespace Tests
             db.DeleteAllOptions();
         }
 
-        // J1: the stored choices are shown at start-up and Save writes them.
+        // The stored choices are shown at start-up and Save writes them.
         [Fact]
         public void SelectionsAreSavedAndReadBackByTheNextStart()
         {
@@ -80,7 +80,7 @@ namespace Tests
             Assert.Single(new DatabaseDataAccessV2().GetAllHardwareInfo(), h => h.HWType.TypeName == "BillValidator");
         }
 
-        // J2: the Hardware Info tab polls the MagTek reader's serial and saves it.
+        // The Hardware Info tab polls the MagTek reader's serial and saves it.
         [Fact]
         public void HardwareInfoPollsAndSavesTheReaderSerial()
         {

@@ -30,7 +30,7 @@ namespace Tests
             return db.GetAllVirtualMachines().Single(m => m.AssetID == asset);
         }
 
-        // J3: machines with temperature settings, products, barcodes and categories.
+        // Machines with temperature settings, products, barcodes and categories.
         [Fact]
         public void MachinesKeepTheirTemperatureProductsBarcodesAndCategories()
         {
@@ -109,7 +109,7 @@ namespace Tests
             Assert.Empty(db.GetAllProducts(vm.VirtualMachineID));
         }
 
-        // J4: the hardware registry keeps one row per hardware type.
+        // The hardware registry keeps one row per hardware type.
         [Fact]
         public void HardwareInfoIsKeptOnePerTypeWithItsLookups()
         {
@@ -136,7 +136,7 @@ namespace Tests
             Assert.Equal("Port {1}\n\n", db.GetHardwareInfo("BillValidator").DeviceSearchString);
         }
 
-        // J5: service names and credentials.
+        // Service names and credentials.
         [Fact]
         public void ServiceCredentialsAreInsertedThenReplaced()
         {
@@ -159,7 +159,7 @@ namespace Tests
             Assert.Equal(db.GetServiceCredentials("Loyalty_Login").RecordID, db.GetServiceID("Loyalty_Login"));
         }
 
-        // J6: logs are added, paged, sorted, counted and deleted by date.
+        // Logs are added, paged, sorted, counted and deleted by date.
         [Fact]
         public void LogsArePagedSortedCountedAndDeleted()
         {
@@ -195,7 +195,7 @@ namespace Tests
             Assert.Equal(2, db.GetAllLogs().Length);
         }
 
-        // J7: options by id and by name.
+        // Options by id and by name.
         [Fact]
         public void OptionsAreReadByIdAndByName()
         {
@@ -217,7 +217,7 @@ namespace Tests
             Assert.Equal(new[] { 106 }, db.GetAllOptions().Select(o => o.OptionID));
         }
 
-        // J8: sales counted and summed by type and by selection after a date; DEX events and dates.
+        // Sales counted and summed by type and by selection after a date; DEX events and dates.
         [Fact]
         public void SalesAreCountedAndSummedAfterADate()
         {
@@ -266,7 +266,7 @@ namespace Tests
             }
         }
 
-        // J9: the logger writes records within its level to tblLogs.
+        // The logger writes records within its level to tblLogs.
         [Fact]
         public void LoggerWritesRecordsWithinItsLevel()
         {

@@ -20,7 +20,7 @@ namespace Tests
     {
         readonly dlDexAccess access = new dlDexAccess(new Logger(LoggingLevel.INFORMATION));
 
-        // J26: the MEI driver on its acceptor library.
+        // The MEI driver on its acceptor library.
         [Fact]
         public void MeiValidatorEscrowsStacksAndReturnsBills()
         {
@@ -75,7 +75,7 @@ namespace Tests
             }
         }
 
-        // J27: the Pyramid driver: escrow debounce, credits, denomination masks, state and errors.
+        // The Pyramid driver: escrow debounce, credits, denomination masks, state and errors.
         [Fact]
         public void PyramidValidatorEscrowsOnceAndCreditsBills()
         {
@@ -152,7 +152,7 @@ namespace Tests
             }
         }
 
-        // J28: swipes from the MagTek reader.
+        // Swipes from the MagTek reader.
         [Fact]
         public void MagTekReaderRaisesSwipesAndAnswersItsSerial()
         {
@@ -175,7 +175,7 @@ namespace Tests
             Assert.Equal(1, scanner.ReaderType);
         }
 
-        // J29: the barcode scanner on a serial port.
+        // The barcode scanner on a serial port.
         [Fact]
         public void BarcodeScannerRaisesOneScanPerLine()
         {
@@ -223,7 +223,7 @@ namespace Tests
             return reply;
         }
 
-        // J30: the temperature sensor board on the port found through the device list.
+        // The temperature sensor board on the port found through the device list.
         [Fact]
         public void SensorBoardReadsTemperaturesWarnsShutsDownAndReportsTheDoor()
         {

@@ -23,7 +23,7 @@ namespace Tests
             return doc;
         }
 
-        // J31: ALL wraps every DEX file, FIRST the earliest, LAST the most recent.
+        // ALL wraps every DEX file, FIRST the earliest, LAST the most recent.
         [Theory]
         [InlineData("ALL", new[] { Dex1, Dex2 })]
         [InlineData("FIRST", new[] { Dex1 })]
@@ -55,7 +55,7 @@ namespace Tests
             Assert.Null(doc.SelectSingleNode("//DEX"));
         }
 
-        // J32: totals and tax are summed in dollars and rounded once, then given in cents.
+        // Totals and tax are summed in dollars and rounded once, then given in cents.
         [Fact]
         public void SaleTotalsTaxAndMetadataInCents()
         {

@@ -47,7 +47,7 @@ namespace Tests
             Sync(access, "KIOSK-T");
         }
 
-        // J10: machines and products with barcodes land in the database; a stored machine keeps
+        // Machines and products with barcodes land in the database; a stored machine keeps
         // its temperature settings and last DEX date.
         [Fact]
         public void UpdatesSyncMachinesAndProductsFromTheMiddleware()
@@ -74,7 +74,7 @@ namespace Tests
             Assert.Equal("Kept", db.GetAllVirtualMachines().Single().Name);
         }
 
-        // J11: machines with their planograms; VE_FAKE becomes FakeProduct.
+        // Machines with their planograms; VE_FAKE becomes FakeProduct.
         [Fact]
         public void DataFromTheDatabaseBuildsMachinesAndPlanograms()
         {
@@ -104,7 +104,7 @@ namespace Tests
             return sale;
         }
 
-        // J12: a sale is recorded as a Total row and a row per unit, and exported per transaction.
+        // A sale is recorded as a Total row and a row per unit, and exported per transaction.
         [Fact]
         public void SalesAreRecordedAndExportedForUpload()
         {
@@ -128,7 +128,7 @@ namespace Tests
             Assert.True(DateTime.Parse(access.getDBOption((int)DatabaseDataAccessV2.ESetupOptions.eLastRemoteDexDate)) > t0);
         }
 
-        // J13: the DEX counters.
+        // The DEX counters.
         [Fact]
         public void DexCountersCountSalesAndEventsAfterADate()
         {
@@ -160,7 +160,7 @@ namespace Tests
             Assert.False(access.AddLastDexDate(t0, "TEL-NONE"));
         }
 
-        // J14: kiosk settings, credentials and the hardware registry.
+        // Kiosk settings, credentials and the hardware registry.
         [Fact]
         public void SettingsCredentialsAndHardwareAdministration()
         {
@@ -197,7 +197,7 @@ namespace Tests
             Assert.All(new[] { access.getConnectionTypeID("RS-232"), access.getHardwareTypeID("Keypad"), access.GetManufacturerID("Acme") }, id => Assert.True(id > 0));
         }
 
-        // J15: five sensor slots with the offset option and the enabled machines' settings.
+        // Five sensor slots with the offset option and the enabled machines' settings.
         [Fact]
         public void TemperatureSettingsFillTheSensorSlots()
         {
@@ -220,7 +220,7 @@ namespace Tests
             Assert.Equal(0, access.getTemperatureSettings()[0].TempOffset);
         }
 
-        // J16: device ports from the stored search terms and the Plug-and-Play device list.
+        // Device ports from the stored search terms and the Plug-and-Play device list.
         [Fact]
         public void DevicePortsAreFoundFromStoredSearchTerms()
         {
@@ -245,7 +245,7 @@ namespace Tests
             Assert.Equal("", access.getBillValidatorPort());
         }
 
-        // J33: sales and DEX files reach the middleware through its client.
+        // Sales and DEX files reach the middleware through its client.
         [Fact]
         public void UploadsReachTheMiddlewareAsSent()
         {
@@ -273,7 +273,7 @@ namespace Tests
             Assert.Contains("\"Sales\":null", vdiReply);
         }
 
-        // J17: the bill validator driver is chosen by the stored model.
+        // The bill validator driver is chosen by the stored model.
         [Fact]
         public void BillValidatorIsChosenByStoredModel()
         {

@@ -104,7 +104,7 @@ namespace Tests
             return sale;
         }
 
-        // J18: swipes are handled by mode, with the processor's card info.
+        // Swipes are handled by mode, with the processor's card info.
         [Fact]
         public void SwipesAreHandledByMode()
         {
@@ -155,7 +155,7 @@ namespace Tests
             }
         }
 
-        // J19: authorization holds the amount and the fee; a loyalty card short of funds is refused
+        // Authorization holds the amount and the fee; a loyalty card short of funds is refused
         // without a call.
         [Fact]
         public void AuthorizationHoldsAmountAndFee()
@@ -196,7 +196,7 @@ namespace Tests
             }
         }
 
-        // J20: the authorized sale is settled, and a settlement that fails is retried.
+        // The authorized sale is settled, and a settlement that fails is retried.
         [Fact]
         public void FinalizingPaymentSettlesTheAuthorizedSale()
         {
@@ -258,7 +258,7 @@ namespace Tests
             Assert.Equal(2, failing.Runs);
         }
 
-        // J21: leaving a mode with an open authorization cancels it at the service.
+        // Leaving a mode with an open authorization cancels it at the service.
         [Fact]
         public void LeavingAModeCancelsTheOpenAuthorization()
         {
@@ -277,7 +277,7 @@ namespace Tests
             }
         }
 
-        // J22: a loyalty card is replenished by card and by cash.
+        // A loyalty card is replenished by card and by cash.
         [Fact]
         public void LoyaltyCardsAreReplenishedByCardAndByCash()
         {
@@ -307,7 +307,7 @@ namespace Tests
             }
         }
 
-        // J23: new credentials from the service replace the stored ones at start-up.
+        // New credentials from the service replace the stored ones at start-up.
         [Fact]
         public void NewCredentialsReplaceTheStoredOnesAtStartUp()
         {
@@ -322,7 +322,7 @@ namespace Tests
                 Assert.Equal("secret", kiosk.Access.getFinancialService().Password);
         }
 
-        // J24: a DEX file is uploaded with its header line.
+        // A DEX file is uploaded with its header line.
         [Fact]
         public void DexFilesAreUploadedWithTheirHeader()
         {
@@ -336,7 +336,7 @@ namespace Tests
             }
         }
 
-        // J25: cash through the handler from a bill validator.
+        // Cash through the handler from a bill validator.
         [Fact]
         public void BillsFromTheValidatorAddUpAndAreRecorded()
         {
